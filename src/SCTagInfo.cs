@@ -1,22 +1,14 @@
 #region Using Directives
 
-using Melmedex.Addins.Infrastructure;
 using Melmedex.Core.DataModel;
 using Melmedex.Core.DataModel.DataObjects;
 using Melmedex.Core;
-using Melmedex.Core.Commands;
-using Melmedex.Core.Commands.Standard;
 using Melmedex.MultiphysicsCoupling.Core;
 using Melmedex.MultiphysicsCoupling.Core.Core;
 using Melmedex.MultiphysicsCoupling.Core.DataModel;
 using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
-using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects.PropertyChanges;
-using Melmedex.MultiphysicsCoupling.Core.Process;
-using Melmedex.MultiphysicsCoupling.Core.Process.Tasks;
 using Melmedex.ProjectSchematic;
-using Melmedex.ProjectSchematic.Common;
 using Melmedex.MultiphysicsCoupling.GUI.Models;
-using Melmedex.MultiphysicsCoupling.GUI.Actions;
 using Melmedex.UI.Toolkit;
 using Melmedex.UI.Views;
 #endregion

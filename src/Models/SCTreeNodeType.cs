@@ -1,26 +1,15 @@
-using Melmedex.Core.Commands;
 using Melmedex.Core.DataModel;
 using Melmedex.Core.DataModel.ProjectSystem;
 
-using Melmedex.Core.Units;
 
-using Melmedex.Addins.Infrastructure;
-using Melmedex.Addins.Infrastructure.StaticHelpers;
 
-using Melmedex.UI.Adapters;
-using Melmedex.UI.Queries;
 using Melmedex.UI.Toolkit;
-using Melmedex.UI.Toolkit.VariableControls;
 using Melmedex.UI.Views;
 
 using Melmedex.MultiphysicsCoupling.Core;
 using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
-using Melmedex.MultiphysicsCoupling.Core.DataModel.Queries;
-using Melmedex.MultiphysicsCoupling.Core.Queries;
 
-using Melmedex.MultiphysicsCoupling.GUI.Resources;
 
-using Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart;
 
 namespace Melmedex.MultiphysicsCoupling.GUI.Models
 {

@@ -1,0 +1,13 @@
+// Stand-in for the host application's message formatting: composite format with the given arguments.
+namespace Melmedex.Core.Locale
+{
+    using System.Globalization;
+
+    public static class Message
+    {
+        public static string Format(string format, params object[] args)
+        {
+            return args == null || args.Length == 0 ? format : string.Format(CultureInfo.CurrentCulture, format, args);
+        }
+    }
+}
