@@ -2,7 +2,6 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
 {
     using System.IO;
     using System.Linq;
-    using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.MultiphysicsCoupling.Core.Core;
     using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
     using Xunit;
@@ -19,7 +18,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
         {
             string path = Path.GetTempFileName();
             File.WriteAllText(path, Lines(1, 50));
-            var model = SolutionInformationModel.GetInstance(new DataContainerReference());
+            var model = SolutionInformationModel.GetInstance(new TestHost().Solution);
             model.SolutionInformation = new SolutionInformationEntity { FilePath = path, DisplayText = "Log" };
             var monitor = new SCFileMonitor();
             monitor.SubscribeToLog(model);

@@ -9,8 +9,6 @@ using Melmedex.Core.Locale;
 using Melmedex.UI.Toolkit.Drawing;
 using Melmedex.MultiphysicsCoupling.Core.Commands;
 using Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI;
-using Melmedex.UI.AddInAPI;
-using Melmedex.UI.MessageBar;
 using Melmedex.UI.Toolkit;
 using Melmedex.UI.Views;
 using Melmedex.UI.Workspaces;

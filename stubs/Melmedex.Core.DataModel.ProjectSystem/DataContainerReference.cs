@@ -1,7 +1,159 @@
-// Stand-in for the host application's reference to a component's data container.
+// Stand-in for the host application's project: its data containers and the objects they hold.
 namespace Melmedex.Core.DataModel.ProjectSystem
 {
+    using System;
+    using System.Collections.Generic;
+    using System.Collections.ObjectModel;
+    using System.Linq;
+    using System.Reflection;
+    using Melmedex.Core.DataModel.DataObjects;
+
+    /// <summary>Names one component's data container; Type is e.g. "Melmedex.MultiphysicsCoupling.Core.Addin:Setup".</summary>
     public class DataContainerReference
     {
+        internal DataContainerReference(Project project, string type, string name)
+        {
+            this.Project = project;
+            this.Type = type;
+            this.Name = name;
+        }
+
+        public string Type { get; }
+
+        /// <summary>The container's directory name in the project, e.g. "SYS".</summary>
+        public string Name { get; }
+
+        public bool IsAlive
+        {
+            get { return this.Project.HasContainer(this); }
+        }
+
+        internal Project Project { get; }
+
+        public override string ToString()
+        {
+            return this.Type + " (" + this.Name + ")";
+        }
+    }
+
+    public class ProjectFileManager
+    {
+        public ProjectFileManager(string projectName, string projectDirectory)
+        {
+            this.ProjectName = projectName;
+            this.ProjectDirectory = projectDirectory;
+        }
+
+        public string ProjectName { get; }
+
+        /// <summary>The project's folder on disk; each system's files live in a folder of their own below it.</summary>
+        public string ProjectDirectory { get; }
+    }
+
+    /// <summary>The open project: containers and the objects they hold under keys, all in memory.</summary>
+    public class Project
+    {
+        private readonly List<DataContainerReference> containers = new List<DataContainerReference>();
+
+        private readonly Dictionary<DataContainerReference, Dictionary<string, object>> containerObjects =
+            new Dictionary<DataContainerReference, Dictionary<string, object>>();
+
+        public Project(string projectName, string projectDirectory)
+        {
+            this.FileManager = new ProjectFileManager(projectName, projectDirectory);
+        }
+
+        public ProjectFileManager FileManager { get; }
+
+        /// <summary>Raised when objects are created, deleted or changed: the event's name and the references.</summary>
+        public event Action<string, IReadOnlyList<DataReference>> DataEventRaised;
+
+        public void RaiseDataEvent(string name, IReadOnlyList<DataReference> references)
+        {
+            this.DataEventRaised?.Invoke(name, references);
+        }
+
+        public DataContainerReference CreateContainer(string type, string name)
+        {
+            var container = new DataContainerReference(this, type, name);
+            this.containers.Add(container);
+            this.containerObjects.Add(container, new Dictionary<string, object>());
+            return container;
+        }
+
+        public void DeleteContainer(DataContainerReference container)
+        {
+            this.containers.Remove(container);
+            this.containerObjects.Remove(container);
+        }
+
+        public bool HasContainer(DataContainerReference container)
+        {
+            return this.containers.Contains(container);
+        }
+
+        public ReadOnlyCollection<DataContainerReference> GetContainers()
+        {
+            return this.containers.AsReadOnly();
+        }
+
+        public IEnumerable<DataContainerReference> GetContainersByType(string type)
+        {
+            return this.containers.Where(container => container.Type == type).ToList();
+        }
+
+        public string GetContainerType(DataContainerReference container)
+        {
+            return container.Type;
+        }
+
+        public object GetContainerObject(DataContainerReference container, string key)
+        {
+            if (container != null && this.containerObjects.TryGetValue(container, out var objects) && objects.TryGetValue(key, out object value))
+            {
+                return value;
+            }
+            return null;
+        }
+
+        /// <summary>The data object sets that a container holds, under whatever key.</summary>
+        public IEnumerable<DataObjectContainer> GetDataObjectContainers(DataContainerReference container)
+        {
+            if (container == null || !this.containerObjects.TryGetValue(container, out var objects))
+            {
+                return Enumerable.Empty<DataObjectContainer>();
+            }
+            return objects.Values.OfType<DataObjectContainer>().ToList();
+        }
+
+        public void SetContainerObject(DataContainerReference container, string key, object value)
+        {
+            this.containerObjects[container][key] = value;
+        }
+
+        public string GetUniqueSystemDirectoryName(DataContainerReference container)
+        {
+            return container.Name;
+        }
+
+        public T TryBind<T>(DataReference reference)
+            where T : class
+        {
+            return reference != null && reference.IsAlive ? reference.Target as T : null;
+        }
+
+        public T Bind<T>(DataReference reference)
+            where T : class
+        {
+            return this.TryBind<T>(reference) ?? throw new InvalidOperationException("The reference " + reference + " does not bind to " + typeof(T).Name + ".");
+        }
+
+        /// <summary>Reads a property of the referenced object by name.</summary>
+        public object GetProperty(DataReference reference, string name)
+        {
+            object target = this.Bind<object>(reference);
+            PropertyInfo property = target.GetType().GetProperty(name) ?? throw new ArgumentException("No property " + name + " on " + reference.Type + ".");
+            return property.GetValue(target);
+        }
     }
 }

@@ -1,6 +1,10 @@
-// Stand-in for the host application's table view.
+// Stand-in for the host application's table view: builds its grid's rows and cells from its table model.
 namespace Melmedex.UI.Views
 {
+    using System.Collections.Generic;
+    using System.Linq;
+    using Melmedex.UI.Toolkit;
+    using Melmedex.UI.Widgets;
     using Melmedex.Utilities;
 
     public class TableView : View
@@ -18,6 +22,63 @@ namespace Melmedex.UI.Views
         public TableView(string viewName)
             : base(viewName)
         {
+        }
+
+        public GridView GridView { get; } = new GridView();
+
+        /// <summary>The rows' nodes, in the order of the grid's rows.</summary>
+        public List<TreeNodeInfo> Nodes { get; } = new List<TreeNodeInfo>();
+
+        public TableModel TableModel
+        {
+            get { return this.Model; }
+            set { this.Model = value; }
+        }
+
+        public void UnhookViewModel(TableModel model)
+        {
+            if (this.Model == model)
+            {
+                this.Model = null;
+                this.Refresh();
+            }
+        }
+
+        public override void Refresh()
+        {
+            this.GridView.Rows.Clear();
+            this.Nodes.Clear();
+            if (this.Model == null)
+            {
+                return;
+            }
+            foreach (TreeNodeInfo root in this.Model.GetRootNodes().ToList())
+            {
+                this.AddRow(root, 0, null);
+            }
+        }
+
+        private void AddRow(TreeNodeInfo node, int depth, GridViewGroup group)
+        {
+            int index = this.GridView.Rows.Count;
+            var row = new GridViewRow { Depth = depth, StateImage = node.StateImage, ToolTipText = node.ToolTipText, FontStrikeOut = node.FontStrikeOut };
+            row.AssociatedGroups.MemberOf = group;
+            row.Cells.Add(new GridViewCell { Text = node.DisplayText, BackColor = node.BackColor, Tag = new WidgetBase(node.Tag), StartRowIndex = index, ReadOnly = node.ReadOnly });
+            foreach (TableCellInfo cell in node.Cells ?? new List<TableCellInfo>())
+            {
+                row.Cells.Add(new GridViewCell { Text = System.Convert.ToString(cell.Value, System.Globalization.CultureInfo.InvariantCulture), BackColor = cell.BackColor, Tag = new WidgetBase(cell.Tag), StartRowIndex = index, ReadOnly = cell.ReadOnly });
+            }
+            this.GridView.Rows.Add(row);
+            this.Nodes.Add(node);
+            var children = this.Model.GetChildNodes(node).ToList();
+            if (children.Count > 0)
+            {
+                var childGroup = new GridViewGroup(row, !this.Model.IsCollapsed(node));
+                foreach (TreeNodeInfo child in children)
+                {
+                    this.AddRow(child, depth + 1, childGroup);
+                }
+            }
         }
     }
 }

@@ -1,11 +1,48 @@
-// Stand-in for the host application's tree-table row description.
+// Stand-in for the host application's table cell and tree-table row descriptions.
 namespace Melmedex.UI.Views
 {
+    using System.Collections.Generic;
     using Melmedex.Utilities;
 
-    public class TreeNodeInfo
+    public class TableCellInfo
+    {
+        public TableCellInfo(object value, bool readOnly)
+        {
+            this.Value = value;
+            this.ReadOnly = readOnly;
+        }
+
+        public TableCellInfo(object spec, string value)
+            : this(spec, value, false)
+        {
+        }
+
+        public TableCellInfo(object spec, string value, bool readOnly)
+        {
+            this.Spec = spec;
+            this.Value = value;
+            this.ReadOnly = readOnly;
+        }
+
+        /// <summary>What the cell holds: text, a number, a flag.</summary>
+        public object Value { get; set; }
+
+        /// <summary>What may be typed in the cell, e.g. an option list.</summary>
+        public object Spec { get; set; }
+
+        public bool ReadOnly { get; set; }
+
+        public object Tag { get; set; }
+
+        public Color BackColor { get; set; }
+
+        public string ToolTipText { get; set; }
+    }
+
+    public class TreeNodeInfo : TableCellInfo
     {
         public TreeNodeInfo(object parent, string icon)
+            : base(string.Empty, false)
         {
             this.Parent = parent;
             this.Icon = icon;
@@ -15,16 +52,19 @@ namespace Melmedex.UI.Views
 
         public string Icon { get; }
 
-        public object Tag { get; set; }
-
-        public string DisplayText { get; set; }
-
-        public bool ReadOnly { get; set; }
-
-        public Color BackColor { get; set; }
+        public string DisplayText
+        {
+            get { return this.Value as string; }
+            set { this.Value = value; }
+        }
 
         public string StateImage { get; set; }
 
-        public string ToolTipText { get; set; }
+        public bool FontStrikeOut { get; set; }
+
+        public bool CanEditDuringBusy { get; set; }
+
+        /// <summary>The cells to the right of the tree column.</summary>
+        public List<TableCellInfo> Cells { get; set; } = new List<TableCellInfo>();
     }
 }

@@ -5,7 +5,6 @@ using Melmedex.Addins.Infrastructure.StaticHelpers;
 using Melmedex.Core.Commands;
 using Melmedex.Core.DataModel;
 using Melmedex.Core.DataModel.ProjectSystem;
-using Melmedex.Math;
 using Melmedex.MultiphysicsCoupling.Core;
 using Melmedex.MultiphysicsCoupling.Core.Commands;
 using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;

@@ -1,0 +1,21 @@
+// Stand-in for the host infrastructure's region topology kinds.
+namespace Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants
+{
+    public enum TopologyType
+    {
+        Undefined,
+        Face,
+        Surface,
+        Curve,
+        Point,
+        Volume,
+    }
+
+    public enum InputOutput
+    {
+        input,
+        output,
+        I = input,
+        O = output,
+    }
+}

@@ -1,0 +1,367 @@
+// Stand-in for the coupling core's Setup entities: analysis settings, participant connections, data transfers and execution controls.
+namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
+{
+    using System.Collections.Generic;
+    using System.Linq;
+    using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants.BaseClasses;
+    using Melmedex.Core.DataModel;
+    using Melmedex.Core.Units;
+    using Melmedex.ProjectSchematic;
+
+    public enum CoupledAnalysisType
+    {
+        General,
+        Transient,
+        Harmonic,
+    }
+
+    public enum InitializationType
+    {
+        FromInput,
+        FromStartTime,
+        FromStep,
+    }
+
+    public enum DurationType
+    {
+        NumberOfSteps,
+        EndTime,
+    }
+
+    public enum TransferAtType
+    {
+        StartOfIteration,
+        StartOfStep,
+    }
+
+    public enum RampingType
+    {
+        None,
+        LinearToMinimumIteration,
+    }
+
+    public class AnalysisSettingsEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "AnalysisSettings"; }
+        }
+
+        public CoupledAnalysisType AnalysisType { get; set; }
+
+        public InitializationType Initialization { get; set; }
+
+        public int RestartStep { get; set; }
+
+        public Quantity RestartTime { get; set; } = new Quantity(0.0, "s");
+
+        /// <summary>The restart points that a run wrote: step, and the time it ended at.</summary>
+        public IDictionary<int, Quantity> RestartStepTime { get; } = new SortedDictionary<int, Quantity>();
+
+        public DurationType DurationDefinedBy { get; set; }
+
+        public Quantity StartTime { get; set; } = new Quantity(0.0, "s");
+
+        public Quantity EndTime { get; set; } = new Quantity(1.0, "s");
+
+        public Quantity StepSize { get; set; } = new Quantity(0.1, "s");
+
+        public int NumberOfSteps { get; set; } = 1;
+
+        public int MinimumIteration { get; set; } = 1;
+
+        public int MaximumIteration { get; set; } = 5;
+
+        public override Dictionary<string, string> Errors
+        {
+            get
+            {
+                var errors = new Dictionary<string, string>();
+                if (this.MinimumIteration < 1)
+                {
+                    errors["MinimumIteration"] = "Minimum Iterations must be at least 1.";
+                }
+                if (this.MaximumIteration < this.MinimumIteration)
+                {
+                    errors["MaximumIteration"] = "Maximum Iterations must not be less than Minimum Iterations.";
+                }
+                if (this.AnalysisType == CoupledAnalysisType.Transient)
+                {
+                    if (this.StepSize.Value <= 0.0)
+                    {
+                        errors["StepSize"] = "Step Size must be greater than zero.";
+                    }
+                    if (this.DurationDefinedBy == DurationType.EndTime && this.EndTime.Value <= this.StartTime.Value)
+                    {
+                        errors["EndTime"] = "End Time must be greater than the Start Time.";
+                    }
+                    if (this.DurationDefinedBy == DurationType.NumberOfSteps && this.NumberOfSteps < 1)
+                    {
+                        errors["NumberOfSteps"] = "Number Of Steps must be at least 1.";
+                    }
+                }
+                if (this.Initialization == InitializationType.FromStep && !this.RestartStepTime.ContainsKey(this.RestartStep))
+                {
+                    errors["RestartStep"] = "The restart step " + this.RestartStep + " is not one of the available restart points.";
+                }
+                return errors;
+            }
+        }
+
+        public IEnumerable<InitializationType> GetValidInitializationOptions()
+        {
+            yield return InitializationType.FromInput;
+            if (this.AnalysisType == CoupledAnalysisType.Transient)
+            {
+                yield return InitializationType.FromStartTime;
+            }
+            if (this.RestartStepTime.Count > 0)
+            {
+                yield return InitializationType.FromStep;
+            }
+        }
+
+        public IEnumerable<CoupledAnalysisType> GetValidAnalysisTypes()
+        {
+            var participants = this.Container.GetDataObjectsByType<SystemCouplingParticipant>();
+            if (!participants.Any(participant => participant.GetType().Name.Contains("Transient")))
+            {
+                yield return CoupledAnalysisType.General;
+            }
+            yield return CoupledAnalysisType.Transient;
+        }
+
+        public IEnumerable<DurationType> GetValidDurationOptions()
+        {
+            yield return DurationType.NumberOfSteps;
+            if (this.AnalysisType == CoupledAnalysisType.Transient)
+            {
+                yield return DurationType.EndTime;
+            }
+        }
+
+        /// <summary>The number of coupling steps a run takes.</summary>
+        public int GetStepCount()
+        {
+            if (this.AnalysisType == CoupledAnalysisType.Transient && this.DurationDefinedBy == DurationType.EndTime && this.StepSize.Value > 0.0)
+            {
+                return (int)System.Math.Round((this.EndTime.Value - this.StartTime.Value) / this.StepSize.Value);
+            }
+            return this.NumberOfSteps;
+        }
+    }
+
+    /// <summary>The participants connected to the coupling Setup, and the system each came from.</summary>
+    public class ParticipantConnectionsDataObject : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "CouplingPartcipantConnectionsDataObject"; }
+        }
+
+        /// <summary>Participant reference to the reference of the system that provides it.</summary>
+        public Dictionary<DataReference, DataReference> SystemRecords { get; } = new Dictionary<DataReference, DataReference>();
+
+        public DataReferenceSet GetParticipants()
+        {
+            return new DataReferenceSet(this.SystemRecords.Keys.Where(reference => reference.IsAlive));
+        }
+
+        public bool HasUpstreamExternalLoadContainerReferences()
+        {
+            return this.SystemRecords.Count > 0;
+        }
+    }
+
+    public class DataTransferEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "DataTransfer"; }
+        }
+
+        public DataReference SourceParticipant { get; set; }
+
+        public DataReference SourceRegion { get; set; }
+
+        public DataReference SourceVariable { get; set; }
+
+        public DataReference TargetParticipant { get; set; }
+
+        public DataReference TargetRegion { get; set; }
+
+        public DataReference TargetVariable { get; set; }
+
+        public bool IsSuppressed { get; set; }
+
+        public DataReference TransferSettings { get; set; }
+
+        public override Dictionary<string, string> Errors
+        {
+            get
+            {
+                var errors = new Dictionary<string, string>();
+                var missing = new List<string>();
+                if (this.SourceParticipant == null || !this.SourceParticipant.IsAlive)
+                {
+                    missing.Add("source participant");
+                }
+                if (this.SourceRegion == null || !this.SourceRegion.IsAlive)
+                {
+                    missing.Add("source region");
+                }
+                if (this.SourceVariable == null || !this.SourceVariable.IsAlive)
+                {
+                    missing.Add("source variable");
+                }
+                if (this.TargetParticipant == null || !this.TargetParticipant.IsAlive)
+                {
+                    missing.Add("target participant");
+                }
+                if (this.TargetRegion == null || !this.TargetRegion.IsAlive)
+                {
+                    missing.Add("target region");
+                }
+                if (this.TargetVariable == null || !this.TargetVariable.IsAlive)
+                {
+                    missing.Add("target variable");
+                }
+                if (missing.Count > 0)
+                {
+                    errors["Undefined"] = this.DisplayText + " has no " + string.Join(", ", missing) + ".";
+                }
+                else if (this.HasMismatchedTypes())
+                {
+                    errors["PhysicalTypeMismatch"] = this.DisplayText + ": the source variable '" + this.Bind<SystemCouplingVariable>(this.SourceVariable).DisplayText
+                        + "' and the target variable '" + this.Bind<SystemCouplingVariable>(this.TargetVariable).DisplayText + "' are of different physical types.";
+                }
+                return errors;
+            }
+        }
+
+        public override Dictionary<string, string> Messages
+        {
+            get
+            {
+                var messages = new Dictionary<string, string>();
+                if (this.Bind<SystemCouplingParticipant>(this.TargetParticipant) is SystemCouplingParticipant target && !target.IsCoSimulation)
+                {
+                    messages["BetaStaticTarget"] = "Transfers to a static data participant are a Beta feature.";
+                }
+                var settings = this.Bind<DataTransferSettingsEntity>(this.TransferSettings);
+                if (settings != null && settings.Ramping != RampingType.None)
+                {
+                    messages["ExpertRamping"] = "Ramping is an Expert setting.";
+                }
+                return messages;
+            }
+        }
+
+        public override State ObjectState
+        {
+            get
+            {
+                if (this.IsSuppressed)
+                {
+                    return State.UpToDate;
+                }
+                var errors = this.Errors;
+                return errors.ContainsKey("PhysicalTypeMismatch") ? State.ValidationFailed : errors.Count > 0 ? State.AttentionRequired : State.UpToDate;
+            }
+        }
+
+        private bool HasMismatchedTypes()
+        {
+            var source = this.Bind<SystemCouplingVariable>(this.SourceVariable);
+            var target = this.Bind<SystemCouplingVariable>(this.TargetVariable);
+            return source != null && target != null && source.PhysicalType != target.PhysicalType;
+        }
+    }
+
+    public class DataTransferSettingsEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "DataTransferSettings"; }
+        }
+
+        public TransferAtType TransferAt { get; set; }
+
+        public double UnderRelaxationFactor { get; set; } = 1.0;
+
+        public double ConvergenceTarget { get; set; } = 0.01;
+
+        public RampingType Ramping { get; set; }
+
+        public override Dictionary<string, string> Errors
+        {
+            get
+            {
+                var errors = new Dictionary<string, string>();
+                if (this.UnderRelaxationFactor <= 0.0 || this.UnderRelaxationFactor > 1.0)
+                {
+                    errors["UnderRelaxationFactor"] = "The Under Relaxation Factor must be greater than 0 and at most 1.";
+                }
+                if (this.ConvergenceTarget <= 0.0)
+                {
+                    errors["ConvergenceTarget"] = "The Convergence Target must be greater than 0.";
+                }
+                return errors;
+            }
+        }
+    }
+
+    public class ExecutionControlSettingsEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "ExecutionControlSettings"; }
+        }
+
+        public int EngineVersion { get; set; } = 1;
+    }
+
+    public class SequenceControlEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "SequenceControl"; }
+        }
+
+        /// <summary>Participant reference to its place in the sequence, from 1.</summary>
+        public Dictionary<DataReference, int> Sequence { get; } = new Dictionary<DataReference, int>();
+    }
+
+    public class ExpertSettingsEntity : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "ExpertSettings"; }
+        }
+    }
+
+    public class IntermediateResultFilesOutputControls : CouplingEntity
+    {
+        public override string TypeName
+        {
+            get { return "IntermediateResultFilesOutputControls"; }
+        }
+
+        public string OutputFrequency { get; set; } = "AtEndPoint";
+
+        public int StepInterval { get; set; } = 1;
+
+        public override Dictionary<string, string> Errors
+        {
+            get
+            {
+                var errors = new Dictionary<string, string>();
+                if (this.OutputFrequency == "EveryStepInterval" && this.StepInterval < 1)
+                {
+                    errors["StepInterval"] = "The Step Interval must be at least 1.";
+                }
+                return errors;
+            }
+        }
+    }
+}

@@ -1,0 +1,76 @@
+// Stand-in for the host application's message box and windows: the shell's queued answer stands in for the user's click.
+namespace Melmedex.UI.Toolkit
+{
+    using System;
+    using System.Collections.Generic;
+
+    public enum DialogResult
+    {
+        None,
+        OK,
+        Cancel,
+        Yes,
+        No,
+        All,
+    }
+
+    public enum MessageBoxType
+    {
+        Info,
+        Warning,
+        Error,
+    }
+
+    public enum MessageBoxButtons
+    {
+        OK,
+        OKCancel,
+        YesNo,
+        YesNoAll,
+    }
+
+    public class Window
+    {
+    }
+
+    public class Image
+    {
+        public Image(string name)
+        {
+            this.Name = name;
+        }
+
+        public string Name { get; }
+    }
+
+    /// <summary>The user's answers to the dialogs to come, in order, and what the dialogs showed.</summary>
+    public static class DialogAnswers
+    {
+        public static Queue<string> Pending { get; } = new Queue<string>();
+
+        public static event Action<string> Shown;
+
+        /// <summary>The next queued answer; null when none is queued.</summary>
+        public static string Next(string shown)
+        {
+            Shown?.Invoke(shown);
+            return Pending.Count > 0 ? Pending.Dequeue() : null;
+        }
+
+        public static DialogResult NextResult(string shown, DialogResult whenNone)
+        {
+            string answer = Next(shown);
+            return answer != null && Enum.TryParse(answer, true, out DialogResult result) ? result : whenNone;
+        }
+    }
+
+    public static class MessageBox
+    {
+        /// <summary>Shows the message; with no answer queued the user cancels (No, or OK where that is the only button).</summary>
+        public static DialogResult Show(Window owner, string text, string caption, MessageBoxType type, MessageBoxButtons buttons)
+        {
+            DialogResult none = buttons == MessageBoxButtons.OK ? DialogResult.OK : buttons == MessageBoxButtons.OKCancel ? DialogResult.Cancel : DialogResult.No;
+            return DialogAnswers.NextResult(type + ": " + caption + ": " + text, none);
+        }
+    }
+}

@@ -1,0 +1,15 @@
+// Stand-in for the host application's selection of a view: the tags of the selected rows.
+namespace Melmedex.UI
+{
+    using System.Collections.Generic;
+
+    public class UISelection<T>
+    {
+        public UISelection(List<T> items)
+        {
+            this.Items = items;
+        }
+
+        public List<T> Items { get; }
+    }
+}
