@@ -6,8 +6,8 @@ using Melmedex.Addins.Infrastructure.Events;
 using Melmedex.Addins.Infrastructure.StaticHelpers;
 using Melmedex.Core.Addins;
 using Melmedex.Core.Commands;
+using Melmedex.Core.DataModel;
 using Melmedex.Core.DataModel.DataObjects;
-using Melmedex.Core.DataModel.PartnerApplications;
 using Melmedex.Core.DataModel.ProjectSystem;
 using Melmedex.Core.Events;
 using Melmedex.Core.Locale;
@@ -921,7 +921,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 return coordinateLabel;
             }
 
-            var systemReference = Utilities.TryGetSystemReferenceFromContainerReference(containerRef);
+            var systemReference = Core.Utilities.TryGetSystemReferenceFromContainerReference(containerRef);
             // A system can appear at several schematic coordinates. For example, two coordinates
             // give the label "Schematic A, B: name", with the labels joined by ", ".
             var coordinates = view.CoordinateMap[systemReference];

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Melmedex.Addins.Infrastructure.Events;
-using Melmedex.ParameterManager.Framework.DimensionalUtilities;
 using Melmedex.Core.Commands;
 using Melmedex.Core.DataModel;
 using Melmedex.Core.DataModel.DataObjects;
@@ -13,6 +12,7 @@ using Melmedex.Core.Locale;
 using Melmedex.MultiphysicsCoupling.Core;
 using Melmedex.MultiphysicsCoupling.Core.Commands;
 using Melmedex.MultiphysicsCoupling.GUI.GUIOperations;
+using CreateChartVariable = Melmedex.MultiphysicsCoupling.GUI.GUIOperations.CreateChartVariable;
 using Melmedex.MultiphysicsCoupling.GUI.Models;
 using Melmedex.Utilities;
 using Melmedex.Utilities.Collections;
@@ -20,9 +20,7 @@ using Melmedex.UI;
 using Melmedex.UI.ContextMenuManager;
 using Melmedex.UI.Interfaces;
 using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
-using Melmedex.Math.Numerics;
 using Melmedex.Core.DataModel.ProjectSystem;
-using Melmedex.Core.Commands.Queries;
 using Melmedex.MultiphysicsCoupling.Core.Migration;
 
 namespace Melmedex.MultiphysicsCoupling.GUI
@@ -315,7 +313,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
 				{
 					ChartVariableEntity variable = chartVariable.Project.TryBind<ChartVariableEntity>(chartVariable);
 
-					IGuiOperation operation = new Melmedex.MultiphysicsCoupling.GUI.GUIOperations.RemoveChartVariable(chartVariable, variable.DisplayText);
+					IGuiOperation operation = new Melmedex.MultiphysicsCoupling.GUI.GUIOperations.RemoveChartVariable(chartVariable, variable.DisplayText, null);
 					UIManager.Instance.ContextMenuManager.AddDynamicEntity(
 						MenuEntityType.MenuItem,
 						variable.DisplayText,

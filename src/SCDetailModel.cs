@@ -11,16 +11,14 @@ namespace Melmedex.MultiphysicsCoupling.GUI
     using Melmedex.Core.DataModel.DataObjects;
     using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.Core.DataSpecs;
-    using Melmedex.Core.IO;
     using Melmedex.Core.Locale;
     using Melmedex.Core.Units;
-    using Melmedex.Math;
     using Melmedex.MultiphysicsCoupling.Core;
     using Melmedex.MultiphysicsCoupling.Core.Commands;
     using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
     using Melmedex.MultiphysicsCoupling.Core.Queries;
     using Melmedex.MultiphysicsCoupling.Core.Rules;
-    using Melmedex.MultiphysicsCoupling.Core.Utilities;
+    using Utilities = Melmedex.MultiphysicsCoupling.Core.Utilities;
     using Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI;
     using Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart;
     using Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Models;

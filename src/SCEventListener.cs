@@ -2,10 +2,8 @@
 
 using System.Collections.Generic;
 
-using Melviren.Graphics;
 using Melviren.SceneGraphChart;
 using Melviren.SceneGraphChart.Nodes;
-using Melviren.UI.Toolkit;
 
 using Melmedex.Addins.Infrastructure.Events;
 using Melmedex.Core.Commands;

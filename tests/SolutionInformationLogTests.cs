@@ -2,6 +2,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
 {
     using System.IO;
     using System.Linq;
+    using Melmedex.MultiphysicsCoupling.Core;
     using Melmedex.MultiphysicsCoupling.Core.Core;
     using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
     using Xunit;
@@ -18,8 +19,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
         {
             string path = Path.GetTempFileName();
             File.WriteAllText(path, Lines(1, 50));
-            var model = SolutionInformationModel.GetInstance(new TestHost().Solution);
-            model.SolutionInformation = new SolutionInformationEntity { FilePath = path, DisplayText = "Log" };
+            var host = new TestHost();
+            var model = SolutionInformationModel.GetInstance(host.Solution);
+            var entry = CouplingData.Get(host.Project, host.Solution).GetDataObjectsByType<SolutionInformationEntity>().Single();
+            entry.FilePath = path;
+            model.SolutionInformation = entry;
             var monitor = new SCFileMonitor();
             monitor.SubscribeToLog(model);
 

@@ -49,7 +49,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
             for (int i = 0; i < view.GridView.Rows.Count; i++)
             {
                 var row = view.GridView.Rows[i];
-                text.Append(new string(' ', 2 * row.Depth)).Append(string.Join(" | ", row.Cells.Select(cell => cell.Text)));
+                text.Append(new string(' ', 2 * row.Depth)).Append(string.Join(" | ", row.Cells.Select(cell => cell.Options == null ? cell.Text : cell.Text + " <" + string.Join(", ", cell.Options) + ">")));
                 if (!string.IsNullOrEmpty(row.StateImage))
                 {
                     text.Append(" [" + row.StateImage + "]");

@@ -3,8 +3,6 @@ using Melmedex.MultiphysicsCoupling.Core;
 using Melmedex.MultiphysicsCoupling.Core.Chart;
 using Melmedex.UI.Views;
 using Melmedex.UI.Workspaces;
-using Melmedex.UI.Adapters.MenuElements;
-using Melmedex.UI.Applications;
 using Melmedex.MultiphysicsCoupling.GUI.Chart;
 
 namespace Melmedex.MultiphysicsCoupling.GUI.Chart
@@ -40,7 +38,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Chart
             {
                 // The tab gets the default chart label until a chart is attached and
                 // RefreshChartsIfRequired replaces it with the chart's name.
-                pView.TabText = Chart.Locale.SceneViewTabTextBase() + Chart.Locale.SceneViewTabTextDefault();
+                pView.TabText = Locale.SceneViewTabTextBase() + Locale.SceneViewTabTextDefault();
             }
 
             // Calls through the shared Core.Addin.GraphicsFactory rather than the instance passed

@@ -54,7 +54,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
 
             if (view != null)
             {   
-                var properties = view.GetSingleUISelection<global::Melmedex.MultiphysicsCoupling.GUI.Models.SCTagInfo>();
+                var properties = view.GetSingleUISelection<global::Melmedex.MultiphysicsCoupling.GUI.SCTagInfo>();
                 if (properties != null )
                 {
                     if(properties.DataReference != null)

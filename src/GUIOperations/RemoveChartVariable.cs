@@ -26,7 +26,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             // reference is deleted.
             if ((this.variable != null) && this.variable.IsAlive)
             {
-                DeleteChartVariable.InvokeAndWait(context.CommandContext, this.variable);
+                Core.Commands.DeleteChartVariable.InvokeAndWait(context.CommandContext, this.variable);
             }
         }
 

@@ -4,8 +4,8 @@ namespace Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants
     public enum TopologyType
     {
         Undefined,
-        Face,
         Surface,
+        Face = Surface,
         Curve,
         Point,
         Volume,

@@ -27,7 +27,7 @@ namespace Melmedex.Core.Commands.Standard
                 PropertyInfo property = target.GetType().GetProperty(pair.Key) ?? throw new ArgumentException("No property " + pair.Key + " on " + reference.Type + ".");
                 property.SetValue(target, Convert(pair.Value, property.PropertyType, context));
             }
-            context.Project.RaiseDataEvent("EntityModified", new[] { reference });
+            context.Project.RaiseDataEvent("EntityModified", new[] { reference }, new List<string>(values.Keys));
         }
 
         private static object Convert(object value, Type type, ICommandContext context)
@@ -48,6 +48,15 @@ namespace Melmedex.Core.Commands.Standard
             if (type == typeof(bool))
             {
                 return bool.Parse(text);
+            }
+            if (type == typeof(DataReference))
+            {
+                throw new ArgumentException("A reference can't be set from the text '" + text + "'.");
+            }
+            MethodInfo parse = type.GetMethod("Parse", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
+            if (parse != null && !type.IsPrimitive)
+            {
+                return parse.Invoke(null, new object[] { text });
             }
             return System.Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
         }

@@ -20,7 +20,11 @@ namespace Melmedex.Core.Commands
     {
     }
 
-    public interface ICommandContext : IQueryContext
+    public interface IFullContext : IQueryContext
+    {
+    }
+
+    public interface ICommandContext : IFullContext
     {
         IDisposable DisableRecording();
     }

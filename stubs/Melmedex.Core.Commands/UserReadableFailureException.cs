@@ -6,6 +6,11 @@ namespace Melmedex.Core.Commands
 
     public class UserReadableFailureException : Exception
     {
+        public UserReadableFailureException(string message)
+            : base(message)
+        {
+        }
+
         public UserReadableFailureException(string message, Exception innerException)
             : base(message, innerException)
         {
@@ -16,6 +21,11 @@ namespace Melmedex.Core.Commands
         public bool IncludeCallStack { get; private set; } = true;
 
         public void SetMessageType(MessageType type)
+        {
+            this.MessageType = type;
+        }
+
+        public void OverrideVisibility(MessageType type)
         {
             this.MessageType = type;
         }

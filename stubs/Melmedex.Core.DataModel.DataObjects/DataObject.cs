@@ -24,9 +24,14 @@ namespace Melmedex.Core.DataModel.DataObjects
 
         internal int Id { get; } = System.Threading.Interlocked.Increment(ref lastId);
 
+        /// <summary>The object's reference; throws once the object is deleted.</summary>
         public DataReference GetDataReference()
         {
-            if (this.reference == null && this.Container != null)
+            if (this.Container == null)
+            {
+                throw new System.InvalidOperationException("The object has been deleted.");
+            }
+            if (this.reference == null)
             {
                 this.reference = new DataReference(this, this.TypeName, this.Container.ContainerReference);
             }

@@ -28,11 +28,40 @@ namespace Melmedex.Core.DataModel.ProjectSystem
             get { return this.Project.HasContainer(this); }
         }
 
-        internal Project Project { get; }
+        public Project Project { get; }
+
+        /// <summary>The project-level workspace that owns the container.</summary>
+        public ProjectWorkspace OwningWorkspace
+        {
+            get { return new ProjectWorkspace(this.Project); }
+        }
 
         public override string ToString()
         {
             return this.Type + " (" + this.Name + ")";
+        }
+    }
+
+    /// <summary>What reads of a project's data need.</summary>
+    public interface IReadDataModel
+    {
+        string GetContainerType(DataContainerReference container);
+    }
+
+    /// <summary>The project as one workspace of open components.</summary>
+    public class ProjectWorkspace
+    {
+        private readonly Project project;
+
+        public ProjectWorkspace(Project project)
+        {
+            this.project = project;
+        }
+
+        /// <summary>The containers of the project's components.</summary>
+        public IEnumerable<DataContainerReference> GetOpenComponents()
+        {
+            return this.project.GetContainers().ToList();
         }
     }
 
@@ -51,7 +80,7 @@ namespace Melmedex.Core.DataModel.ProjectSystem
     }
 
     /// <summary>The open project: containers and the objects they hold under keys, all in memory.</summary>
-    public class Project
+    public class Project : IReadDataModel
     {
         private readonly List<DataContainerReference> containers = new List<DataContainerReference>();
 
@@ -65,12 +94,10 @@ namespace Melmedex.Core.DataModel.ProjectSystem
 
         public ProjectFileManager FileManager { get; }
 
-        /// <summary>Raised when objects are created, deleted or changed: the event's name and the references.</summary>
-        public event Action<string, IReadOnlyList<DataReference>> DataEventRaised;
-
-        public void RaiseDataEvent(string name, IReadOnlyList<DataReference> references)
+        /// <summary>Tells the host that objects were created, deleted or changed ("EntitiesCreated", "EntitiesDeleted", "EntityModified").</summary>
+        public void RaiseDataEvent(string name, IReadOnlyList<DataReference> references, IList<string> properties = null)
         {
-            this.DataEventRaised?.Invoke(name, references);
+            Melmedex.UI.UIManager.Instance.DataChanged(name, references, properties);
         }
 
         public DataContainerReference CreateContainer(string type, string name)

@@ -20,6 +20,11 @@ namespace Melmedex.Core.DataModel
 
         public DataContainerReference Container { get; }
 
+        public Project Project
+        {
+            get { return this.Container.Project; }
+        }
+
         /// <summary>The object's name, which identifies it among its kind, e.g. a variable's name.</summary>
         public string Name
         {
@@ -39,7 +44,11 @@ namespace Melmedex.Core.DataModel
         }
     }
 
-    public class DataReferenceSet : List<DataReference>
+    public interface IDataReferenceSet : IEnumerable<DataReference>
+    {
+    }
+
+    public class DataReferenceSet : List<DataReference>, IDataReferenceSet
     {
         public DataReferenceSet()
         {

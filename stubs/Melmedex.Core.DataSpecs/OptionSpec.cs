@@ -1,4 +1,4 @@
-// Stand-in for the host application's option list of a cell.
+// Stand-in for the host application's data specs: what a cell accepts (text, numbers, colours, references, options).
 namespace Melmedex.Core.DataSpecs
 {
     public enum SpecAccess
@@ -16,5 +16,32 @@ namespace Melmedex.Core.DataSpecs
         public string[] OptionLabels { get; set; }
 
         public string[] Options { get; set; }
+
+        public string Default { get; set; }
+    }
+
+    public class StringSpec
+    {
+    }
+
+    public class RealSpec<T>
+    {
+        public T Default { get; set; }
+    }
+
+    public class IntegerSpec<T>
+    {
+        public T Default { get; set; }
+    }
+
+    public class RgbColorSpec
+    {
+    }
+
+    public class DataReferenceSpec
+    {
+        public string Group { get; set; }
+
+        public SpecAccess Access { get; set; }
     }
 }

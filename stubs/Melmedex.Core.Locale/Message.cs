@@ -11,3 +11,14 @@ namespace Melmedex.Core.Locale
         }
     }
 }
+
+namespace Melmedex.Core.Locale
+{
+    public static class TranslationFile
+    {
+        /// <summary>The shell shows the messages as written: there is no other language to load.</summary>
+        public static void LoadTranslation(string name)
+        {
+        }
+    }
+}

@@ -4,7 +4,7 @@ namespace Melmedex.Core.Units
     using System;
     using System.Globalization;
 
-    public struct Quantity
+    public class Quantity
     {
         public Quantity(double value, string unit)
         {
@@ -16,7 +16,7 @@ namespace Melmedex.Core.Units
 
         public string Unit { get; }
 
-        /// <summary>Reads "1.5 [s]" or "1.5 s" or "1.5".</summary>
+        /// <summary>Reads "1.5 [s]", "1.5 s" or "1.5".</summary>
         public static Quantity Parse(string text)
         {
             string trimmed = text.Trim();
@@ -29,6 +29,16 @@ namespace Melmedex.Core.Units
         public Quantity Round(int decimals, MidpointRounding mode)
         {
             return new Quantity(Math.Round(this.Value, decimals, mode), this.Unit);
+        }
+
+        public override bool Equals(object obj)
+        {
+            return obj is Quantity other && other.Value == this.Value && other.Unit == this.Unit;
+        }
+
+        public override int GetHashCode()
+        {
+            return this.Value.GetHashCode() ^ this.Unit.GetHashCode();
         }
 
         public override string ToString()

@@ -20,6 +20,15 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
         FromInput,
         FromStartTime,
         FromStep,
+        UseCustomInitialSolution = FromStartTime,
+        Restart = FromStep,
+    }
+
+    public enum OutputFrequencyType
+    {
+        LastStep,
+        EveryStep,
+        StepInterval,
     }
 
     public enum DurationType
@@ -108,36 +117,53 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
             }
         }
 
-        public IEnumerable<InitializationType> GetValidInitializationOptions()
+        public override Dictionary<string, string> Messages
         {
-            yield return InitializationType.FromInput;
+            get
+            {
+                var messages = new Dictionary<string, string>();
+                if (this.Initialization == InitializationType.FromStep && this.RestartStepTime.Count > 0 && this.RestartStep != this.RestartStepTime.Keys.Max())
+                {
+                    messages["NotLatestRestartStepSelected"] = "Restarting from step " + this.RestartStep + ", which is not the latest restart point; later results will be overwritten.";
+                }
+                return messages;
+            }
+        }
+
+        public List<InitializationType> GetValidInitializationOptions()
+        {
+            var options = new List<InitializationType> { InitializationType.FromInput };
             if (this.AnalysisType == CoupledAnalysisType.Transient)
             {
-                yield return InitializationType.FromStartTime;
+                options.Add(InitializationType.FromStartTime);
             }
             if (this.RestartStepTime.Count > 0)
             {
-                yield return InitializationType.FromStep;
+                options.Add(InitializationType.FromStep);
             }
+            return options;
         }
 
-        public IEnumerable<CoupledAnalysisType> GetValidAnalysisTypes()
+        /// <summary>A steady (general) analysis is offered only when no participant is transient.</summary>
+        public List<CoupledAnalysisType> GetValidAnalysisTypes()
         {
-            var participants = this.Container.GetDataObjectsByType<SystemCouplingParticipant>();
-            if (!participants.Any(participant => participant.GetType().Name.Contains("Transient")))
+            var options = new List<CoupledAnalysisType>();
+            if (!this.Container.GetDataObjectsByType<SystemCouplingParticipant>().Any(participant => participant.GetType().Name.Contains("Transient")))
             {
-                yield return CoupledAnalysisType.General;
+                options.Add(CoupledAnalysisType.General);
             }
-            yield return CoupledAnalysisType.Transient;
+            options.Add(CoupledAnalysisType.Transient);
+            return options;
         }
 
-        public IEnumerable<DurationType> GetValidDurationOptions()
+        public List<DurationType> GetValidDurationOptions()
         {
-            yield return DurationType.NumberOfSteps;
+            var options = new List<DurationType> { DurationType.NumberOfSteps };
             if (this.AnalysisType == CoupledAnalysisType.Transient)
             {
-                yield return DurationType.EndTime;
+                options.Add(DurationType.EndTime);
             }
+            return options;
         }
 
         /// <summary>The number of coupling steps a run takes.</summary>
@@ -161,6 +187,9 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
 
         /// <summary>Participant reference to the reference of the system that provides it.</summary>
         public Dictionary<DataReference, DataReference> SystemRecords { get; } = new Dictionary<DataReference, DataReference>();
+
+        /// <summary>Whether selecting a transfer, region or participant colours the rows linked to it.</summary>
+        public bool HighlightLinkedNodes { get; set; } = true;
 
         public DataReferenceSet GetParticipants()
         {
@@ -293,6 +322,16 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
 
         public RampingType Ramping { get; set; }
 
+        public static IList<TransferAtType> GetValidTransferAtOptions
+        {
+            get { return new List<TransferAtType> { TransferAtType.StartOfIteration, TransferAtType.StartOfStep }; }
+        }
+
+        public IList<RampingType> GetValidRampingOptions()
+        {
+            return new List<RampingType> { RampingType.None, RampingType.LinearToMinimumIteration };
+        }
+
         public override Dictionary<string, string> Errors
         {
             get
@@ -319,24 +358,104 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
         }
 
         public int EngineVersion { get; set; } = 1;
+
+        /// <summary>The coupling service input file to run from, when the setup is given as a file.</summary>
+        public string CouplingServiceInputFile { get; set; }
     }
 
     public class SequenceControlEntity : CouplingEntity
     {
+        private readonly Dictionary<DataReference, int> sequence = new Dictionary<DataReference, int>();
+
         public override string TypeName
         {
             get { return "SequenceControl"; }
         }
 
-        /// <summary>Participant reference to its place in the sequence, from 1.</summary>
-        public Dictionary<DataReference, int> Sequence { get; } = new Dictionary<DataReference, int>();
+        /// <summary>Each co-simulation participant's place in the sequence, from 1; new participants go last.</summary>
+        public Dictionary<DataReference, int> Sequence
+        {
+            get
+            {
+                var participants = this.Container.GetDataObjectsByType<SystemCouplingParticipant>().Where(participant => participant.IsCoSimulation)
+                    .Select(participant => participant.GetDataReference()).ToList();
+                foreach (var gone in this.sequence.Keys.Where(key => !participants.Contains(key)).ToList())
+                {
+                    this.sequence.Remove(gone);
+                }
+                foreach (var participant in participants.Where(p => !this.sequence.ContainsKey(p)))
+                {
+                    this.sequence[participant] = this.sequence.Count + 1;
+                }
+                return this.sequence;
+            }
+        }
+
+        public int[] GetValidSequenceOptions()
+        {
+            return Enumerable.Range(1, this.Sequence.Count).ToArray();
+        }
+
+        public KeyValuePair<DataReference, int> GetSequenceEntry(int index)
+        {
+            return this.Sequence.ElementAt(index);
+        }
     }
 
     public class ExpertSettingsEntity : CouplingEntity
     {
+        /// <summary>The expert parameters there are, with their values (none: any text); the first value is the default.</summary>
+        private static readonly Dictionary<string, string[]> Parameters = new Dictionary<string, string[]>
+        {
+            { "DiagnosticLevel", new[] { "0", "1", "2" } },
+            { "MappingType", new[] { "ProfilePreserving", "Conservative" } },
+            { "ScratchDirectory", null },
+        };
+
         public override string TypeName
         {
             get { return "ExpertSettings"; }
+        }
+
+        /// <summary>The parameters the user added, with their values.</summary>
+        public Dictionary<string, string> Settings { get; } = new Dictionary<string, string>();
+
+        /// <summary>The parameters that can still be added.</summary>
+        public Melmedex.Utilities.Collections.Set<string> AvailableParameterOptions
+        {
+            get { return new Melmedex.Utilities.Collections.Set<string>(Parameters.Keys.Where(key => !this.Settings.ContainsKey(key))); }
+        }
+
+        public static string GetDefaultValue(string parameter)
+        {
+            return Parameters.TryGetValue(parameter, out var values) && values != null ? values[0] : string.Empty;
+        }
+
+        public List<string> GetValueOptions(string parameter)
+        {
+            return Parameters.TryGetValue(parameter, out var values) && values != null ? values.ToList() : null;
+        }
+
+        public string GetParameterValue(string parameter)
+        {
+            return this.Settings.TryGetValue(parameter, out string value) ? value : null;
+        }
+
+        public override Dictionary<string, string> Errors
+        {
+            get
+            {
+                var errors = new Dictionary<string, string>();
+                foreach (var setting in this.Settings)
+                {
+                    var options = this.GetValueOptions(setting.Key);
+                    if (options != null && !options.Contains(setting.Value))
+                    {
+                        errors[setting.Key] = "'" + setting.Value + "' is not a valid value of " + setting.Key + ".";
+                    }
+                }
+                return errors;
+            }
         }
     }
 
@@ -347,16 +466,40 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
             get { return "IntermediateResultFilesOutputControls"; }
         }
 
-        public string OutputFrequency { get; set; } = "AtEndPoint";
+        public static readonly Dictionary<OutputFrequencyType, string> OutputFrequencyStrings = new Dictionary<OutputFrequencyType, string>
+        {
+            { OutputFrequencyType.LastStep, "Last Step" },
+            { OutputFrequencyType.EveryStep, "Every Step" },
+            { OutputFrequencyType.StepInterval, "Step Interval" },
+        };
+
+        public static readonly Dictionary<string, string> PropertyLabels = new Dictionary<string, string>
+        {
+            { "OutputFrequency", "Output Frequency" },
+            { "StepInterval", "Step Interval" },
+        };
+
+        public OutputFrequencyType OutputFrequency { get; set; }
 
         public int StepInterval { get; set; } = 1;
+
+        /// <summary>The interval is shown only when output is written at an interval.</summary>
+        public List<string> GetVisibleProperties()
+        {
+            var keys = new List<string> { "OutputFrequency" };
+            if (this.OutputFrequency == OutputFrequencyType.StepInterval)
+            {
+                keys.Add("StepInterval");
+            }
+            return keys;
+        }
 
         public override Dictionary<string, string> Errors
         {
             get
             {
                 var errors = new Dictionary<string, string>();
-                if (this.OutputFrequency == "EveryStepInterval" && this.StepInterval < 1)
+                if (this.OutputFrequency == OutputFrequencyType.StepInterval && this.StepInterval < 1)
                 {
                     errors["StepInterval"] = "The Step Interval must be at least 1.";
                 }

@@ -14,10 +14,10 @@ namespace Melmedex.MultiphysicsCoupling.Core.Queries
     public static class GetVariables
     {
         /// <summary>The variables a region receives (input) or sends (output).</summary>
-        public static List<DataReference> InvokeAndWait(IQueryContext context, DataReference region, InputOutput direction)
+        public static DataReferenceSet InvokeAndWait(IQueryContext context, DataReference region, InputOutput direction)
         {
             var entity = context.Project.Bind<SystemCouplingRegion>(region);
-            return (direction == InputOutput.input ? entity.InputVariables : entity.OutputVariables).Where(variable => variable.IsAlive).ToList();
+            return new DataReferenceSet((direction == InputOutput.input ? entity.InputVariables : entity.OutputVariables).Where(variable => variable.IsAlive));
         }
     }
 

@@ -2,6 +2,7 @@
 namespace Melmedex.MultiphysicsCoupling.Core
 {
     using System.Collections.Generic;
+    using System.Linq;
     using Melmedex.Core.Commands;
     using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.MultiphysicsCoupling.Core.Rules;
@@ -9,6 +10,17 @@ namespace Melmedex.MultiphysicsCoupling.Core
 
     public static class Addin
     {
+        public static Melmedex.MultiphysicsCoupling.Core.Chart.SceneGraphicsFactory GraphicsFactory { get; } = new Melmedex.MultiphysicsCoupling.Core.Chart.SceneGraphicsFactory();
+
+        /// <summary>Charts are shown for a Solution whose Setup runs on coupling engine version 1.</summary>
+        public static bool ShowCharts(DataContainerReference solution)
+        {
+            var setup = Melmedex.MultiphysicsCoupling.Core.Commands.CommandUtilities.GetOtherCouplingContainer(solution, "Setup");
+            var control = setup == null ? null : CouplingData.Get(CurrentContext.AsQueryContext.Project, setup)
+                .GetDataObjectsByType<Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects.ExecutionControlSettingsEntity>().FirstOrDefault();
+            return control != null && control.EngineVersion == 1;
+        }
+
         /// <summary>A Setup whose entities need attention says so; otherwise the component's own state.</summary>
         public static State GetComponentState(DataContainerReference container)
         {

@@ -2,12 +2,7 @@
 namespace Melmedex.UI.Attributes
 {
     using System;
-
-    public enum ViewCategory
-    {
-        SolutionInformation,
-        BackgroundTabView,
-    }
+    using Melmedex.UI.Views;
 
     [AttributeUsage(AttributeTargets.Class)]
     public class RegisterViewAttribute : Attribute

@@ -18,6 +18,19 @@ namespace Melmedex.UI.Toolkit
         public int Y { get; }
     }
 
+    public struct Size
+    {
+        public Size(int width, int height)
+        {
+            this.Width = width;
+            this.Height = height;
+        }
+
+        public int Width { get; }
+
+        public int Height { get; }
+    }
+
     public class GridViewCell
     {
         public string Text { get; set; }
@@ -30,6 +43,9 @@ namespace Melmedex.UI.Toolkit
         public int StartRowIndex { get; set; }
 
         public bool ReadOnly { get; set; }
+
+        /// <summary>The labels of the values the cell offers, if it offers a list.</summary>
+        public string[] Options { get; set; }
     }
 
     /// <summary>The rows shown under one parent row; they are visible while it is expanded.</summary>

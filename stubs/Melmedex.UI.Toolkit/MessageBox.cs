@@ -74,3 +74,16 @@ namespace Melmedex.UI.Toolkit
         }
     }
 }
+
+namespace Melmedex.UI.Toolkit
+{
+    public static class FileDialog
+    {
+        /// <summary>The queued answer is the chosen file; none queued is Cancel.</summary>
+        public static DialogResult ShowOpenDialog(Window owner, out string path, string title)
+        {
+            path = DialogAnswers.Next("Open: " + title);
+            return string.IsNullOrEmpty(path) || path == "cancel" ? DialogResult.Cancel : DialogResult.OK;
+        }
+    }
+}

@@ -14,6 +14,8 @@ namespace Melmedex.UI.Views
     {
         None,
         Fill,
+        eFill,
+        eNoAutoSize,
     }
 
     public enum ClipboardOption
@@ -140,6 +142,7 @@ namespace Melmedex.UI.Views
         internal void Hook(View view)
         {
             this.views.Add(view);
+            view.Refresh();
             this.AdjustSavedUIState(view, true);
             view.Refresh();
         }

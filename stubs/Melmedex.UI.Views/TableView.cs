@@ -3,9 +3,19 @@ namespace Melmedex.UI.Views
 {
     using System.Collections.Generic;
     using System.Linq;
+    using Melmedex.Core.DataSpecs;
     using Melmedex.UI.Toolkit;
     using Melmedex.UI.Widgets;
     using Melmedex.Utilities;
+
+    /// <summary>The Data view: the table that shows an add-in's tree.</summary>
+    public class DataView : TableView
+    {
+        public DataView(string viewName)
+            : base(viewName)
+        {
+        }
+    }
 
     public class TableView : View
     {
@@ -25,6 +35,9 @@ namespace Melmedex.UI.Views
         }
 
         public GridView GridView { get; } = new GridView();
+
+        /// <summary>The column headers: the tree column's title, then the model's column labels.</summary>
+        public List<string> ColumnHeaders { get; } = new List<string>();
 
         /// <summary>The rows' nodes, in the order of the grid's rows.</summary>
         public List<TreeNodeInfo> Nodes { get; } = new List<TreeNodeInfo>();
@@ -48,10 +61,13 @@ namespace Melmedex.UI.Views
         {
             this.GridView.Rows.Clear();
             this.Nodes.Clear();
+            this.ColumnHeaders.Clear();
             if (this.Model == null)
             {
                 return;
             }
+            this.ColumnHeaders.Add(this.Model.TreeColumnTitle?.Value as string ?? string.Empty);
+            this.ColumnHeaders.AddRange(this.Model.ColumnLabels);
             foreach (TreeNodeInfo root in this.Model.GetRootNodes().ToList())
             {
                 this.AddRow(root, 0, null);
@@ -66,7 +82,7 @@ namespace Melmedex.UI.Views
             row.Cells.Add(new GridViewCell { Text = node.DisplayText, BackColor = node.BackColor, Tag = new WidgetBase(node.Tag), StartRowIndex = index, ReadOnly = node.ReadOnly });
             foreach (TableCellInfo cell in node.Cells ?? new List<TableCellInfo>())
             {
-                row.Cells.Add(new GridViewCell { Text = System.Convert.ToString(cell.Value, System.Globalization.CultureInfo.InvariantCulture), BackColor = cell.BackColor, Tag = new WidgetBase(cell.Tag), StartRowIndex = index, ReadOnly = cell.ReadOnly });
+                row.Cells.Add(new GridViewCell { Text = System.Convert.ToString(cell.Value, System.Globalization.CultureInfo.InvariantCulture), BackColor = cell.BackColor, Tag = new WidgetBase(cell.Tag), StartRowIndex = index, ReadOnly = cell.ReadOnly, Options = (cell.Spec as OptionSpec)?.OptionLabels });
             }
             this.GridView.Rows.Add(row);
             this.Nodes.Add(node);

@@ -12,12 +12,12 @@ namespace Melmedex.UI.Views
             this.ReadOnly = readOnly;
         }
 
-        public TableCellInfo(object spec, string value)
+        public TableCellInfo(object spec, object value)
             : this(spec, value, false)
         {
         }
 
-        public TableCellInfo(object spec, string value, bool readOnly)
+        public TableCellInfo(object spec, object value, bool readOnly)
         {
             this.Spec = spec;
             this.Value = value;
@@ -37,18 +37,25 @@ namespace Melmedex.UI.Views
         public Color BackColor { get; set; }
 
         public string ToolTipText { get; set; }
+
+        public bool CanEditDuringBusy { get; set; }
+    }
+
+    public enum Alignment
+    {
+        eCenterLeft,
+        eCenterRight,
     }
 
     public class TreeNodeInfo : TableCellInfo
     {
-        public TreeNodeInfo(object parent, string icon)
+        /// <summary>A row that carries the tag and shows the icon.</summary>
+        public TreeNodeInfo(object tag, string icon)
             : base(string.Empty, false)
         {
-            this.Parent = parent;
+            this.Tag = tag;
             this.Icon = icon;
         }
-
-        public object Parent { get; }
 
         public string Icon { get; }
 
@@ -62,7 +69,9 @@ namespace Melmedex.UI.Views
 
         public bool FontStrikeOut { get; set; }
 
-        public bool CanEditDuringBusy { get; set; }
+        public bool IsExpanded { get; set; }
+
+        public Alignment TextAlignment { get; set; }
 
         /// <summary>The cells to the right of the tree column.</summary>
         public List<TableCellInfo> Cells { get; set; } = new List<TableCellInfo>();

@@ -2,8 +2,25 @@
 namespace Melmedex.UI.Views
 {
     using System.Collections.Generic;
+    using Melmedex.Core.DataModel;
     using Melmedex.UI.Toolkit;
     using Melmedex.UI.Workspaces;
+
+    public enum ViewCategory
+    {
+        SolutionInformation,
+        BackgroundTabView,
+    }
+
+    public class CoordinateMap : Dictionary<DataReference, List<Coordinate>>
+    {
+        /// <summary>The system's coordinates; null for a system the view does not show.</summary>
+        public new List<Coordinate> this[DataReference system]
+        {
+            get { return this.TryGetValue(system, out var coordinates) ? coordinates : null; }
+            set { base[system] = value; }
+        }
+    }
 
     public class View
     {
@@ -20,6 +37,9 @@ namespace Melmedex.UI.Views
         public string Name { get; }
 
         public Control Control { get; set; }
+
+        /// <summary>Where the view shows each system: the schematic's coordinates of a system reference.</summary>
+        public CoordinateMap CoordinateMap { get; } = new CoordinateMap();
 
         public Workspace Workspace { get; set; }
 

@@ -1,9 +1,10 @@
-// Stand-in for the host application's workspace: its views by name, custom data and current tab.
+// Stand-in for the host application's workspace: its views by name, custom data, tabs and workpages.
 namespace Melmedex.UI.Workspaces
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
+    using Melmedex.UI.Toolkit;
     using Melmedex.UI.Views;
 
     public class Workspace
@@ -11,9 +12,12 @@ namespace Melmedex.UI.Workspaces
         /// <summary>How a view of a given name is made when a workspace is first asked for it.</summary>
         private static readonly Dictionary<string, Func<string, View>> ViewFactories = new Dictionary<string, Func<string, View>>();
 
+        /// <summary>Workpages (layouts) by name, with the views each shows.</summary>
+        private static readonly Dictionary<string, List<string>> Workpages = new Dictionary<string, List<string>>();
+
         private readonly Dictionary<string, View> views = new Dictionary<string, View>();
 
-        private readonly Dictionary<Type, object> customData = new Dictionary<Type, object>();
+        private readonly Dictionary<string, object> customData = new Dictionary<string, object>();
 
         public Workspace(string name)
         {
@@ -27,6 +31,12 @@ namespace Melmedex.UI.Workspaces
 
         public TabContext CurrentTab { get; set; }
 
+        /// <summary>The current tab's layout (workpage).</summary>
+        public string Layout
+        {
+            get { return this.CurrentTab?.AssociatedLayout; }
+        }
+
         public View ActiveView { get; set; }
 
         public IEnumerable<View> Views
@@ -39,10 +49,33 @@ namespace Melmedex.UI.Workspaces
             ViewFactories[viewName] = factory;
         }
 
-        public static T GetCurrentCustomData<T>(string key)
-            where T : class
+        public static bool WorkpageExists(string name)
         {
-            return Current?.GetCustomData<T>(key);
+            return Workpages.ContainsKey(name);
+        }
+
+        public static void CreateWorkpage(string name, List<string> viewNames)
+        {
+            Workpages[name] = viewNames;
+        }
+
+        /// <summary>Shows the workpage for the source in the current workspace: its tab is found or added, and made current.</summary>
+        public static void ActivateWorkpage(string name, object source, string owner)
+        {
+            Workspace workspace = Current;
+            foreach (string viewName in Workpages.TryGetValue(name, out var viewNames) ? viewNames : new List<string>())
+            {
+                workspace.GetView(viewName, true);
+            }
+            var tabs = (TabContextView)workspace.GetView("TabContext");
+            var tab = tabs.Tabs.FirstOrDefault(t => t.AssociatedLayout == name && Equals(t.Source, source))
+                ?? tabs.AddTab(new TabContext(name, source) { Owner = owner, Workspace = workspace });
+            tabs.ActivateTab(tab.Name);
+        }
+
+        public static T GetCurrentCustomData<T>(string key)
+        {
+            return Current == null ? default(T) : Current.GetCustomData<T>(key);
         }
 
         public static void AttachCustomDataToCurrentWorkspace<T>(T value)
@@ -50,9 +83,19 @@ namespace Melmedex.UI.Workspaces
             Current.AttachCustomData(value);
         }
 
+        public static void AttachCustomDataToCurrentWorkspace<T>(string key, T value)
+        {
+            Current.AttachCustomData(key, value);
+        }
+
         public static void RemoveCustomDataFromCurrentWorkspace<T>()
         {
             Current?.RemoveCustomData<T>();
+        }
+
+        public static void RemoveCustomDataFromCurrentWorkspace(string key)
+        {
+            Current?.RemoveCustomData(key);
         }
 
         public View GetView(string viewName)
@@ -81,42 +124,83 @@ namespace Melmedex.UI.Workspaces
             return view;
         }
 
-        public void RemoveView(string viewName)
+        /// <summary>Makes the registered view of that name for a workpage.</summary>
+        public void CreateCustomerView(string workpage, string viewName)
         {
-            this.views.Remove(viewName);
+            this.GetView(viewName, true);
         }
 
-        /// <summary>One custom data a type; the key is not used to tell them apart.</summary>
-        public T GetCustomData<T>(string key)
-            where T : class
+        /// <summary>Adds a view the add-in made itself.</summary>
+        public void RegisterCustomerView(string category, View view, Point location, Size size, bool visible)
         {
-            return this.customData.TryGetValue(typeof(T), out object value) ? (T)value : null;
+            this.AddView(view);
+        }
+
+        public T GetCustomData<T>(string key)
+        {
+            return this.customData.TryGetValue(Key<T>(key), out object value) ? (T)value : default(T);
         }
 
         public void AttachCustomData<T>(T value)
         {
-            this.customData[typeof(T)] = value;
+            this.customData[Key<T>(string.Empty)] = value;
+        }
+
+        public void AttachCustomData<T>(string key, T value)
+        {
+            this.customData[Key<T>(key)] = value;
         }
 
         public void RemoveCustomData<T>()
         {
-            this.customData.Remove(typeof(T));
+            this.customData.Remove(Key<T>(string.Empty));
+        }
+
+        public void RemoveCustomData(string key)
+        {
+            foreach (string stored in this.customData.Keys.Where(stored => stored.EndsWith("|" + key, StringComparison.Ordinal)).ToList())
+            {
+                this.customData.Remove(stored);
+            }
+        }
+
+        private static string Key<T>(string key)
+        {
+            return typeof(T).FullName + "|" + key;
         }
     }
 
     /// <summary>A tab of the workspace: its layout (workpage) and the object it was opened for.</summary>
     public class TabContext
     {
+        private readonly Dictionary<string, object> properties = new Dictionary<string, object>();
+
         public TabContext(string associatedLayout, object source)
         {
             this.AssociatedLayout = associatedLayout;
             this.Source = source;
         }
 
+        public string Name { get; set; }
+
         public string AssociatedLayout { get; }
 
         public object Source { get; set; }
 
         public string Title { get; set; }
+
+        public Image Image { get; set; }
+
+        public bool ShowCoordinate { get; set; } = true;
+
+        public Workspace Workspace { get; set; }
+
+        public string Owner { get; set; }
+
+        public object this[string property]
+        {
+            get { return this.properties.TryGetValue(property, out object value) ? value : null; }
+            set { this.properties[property] = value; }
+        }
     }
 }

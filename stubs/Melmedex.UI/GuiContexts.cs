@@ -54,5 +54,10 @@ namespace Melmedex.UI
         {
             get { return CurrentContext.AsCommandContext; }
         }
+
+        public Melmedex.Core.DataModel.ProjectSystem.Project Project
+        {
+            get { return CurrentContext.AsQueryContext.Project; }
+        }
     }
 }
