@@ -8,6 +8,7 @@ namespace Example
     using Melmedex.Addins.Infrastructure.Events;
     using Melmedex.Addins.Infrastructure.StaticHelpers;
     using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants;
+    using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants.BaseClasses;
     using Melmedex.Core.Addins;
     using Melmedex.Core.Commands;
     using Melmedex.Core.Commands.Standard;
@@ -44,7 +45,7 @@ namespace Example
             couplingSystem = CouplingSystems.Create(project, "System Coupling");
 
             Workspace.RegisterViewFactory("Data", name => new DataView(name));
-            Workspace.RegisterViewFactory("Property", name => new TableView(name));
+            Workspace.RegisterViewFactory("Property", name => new PropertyView(name));
             Workspace.RegisterViewFactory("TabContext", name => new TabContextView(name));
             Workspace.RegisterViewFactory(ProjectLayout, name => new ProjectSchematicView(name));
             workspace = new Workspace("ASim");
@@ -55,6 +56,7 @@ namespace Example
             schematic.Layout();
             workspace.CurrentTab = tabs.AddTab(new TabContext(ProjectLayout, schematic) { Title = "Project" });
             workspace.ActiveView = schematic;
+            workspace.StatusShown += message => Console.WriteLine("status: " + message);
             ErrorHelper.Published += (type, message) => Console.WriteLine(type + ": " + message);
             DialogAnswers.Shown += text => Console.WriteLine("dialog: " + text);
 
@@ -132,7 +134,8 @@ namespace Example
                     Show(rest.Length == 0 ? workspace.ActiveView : workspace.GetView(rest) ?? throw new ArgumentException("There is no view " + rest + "."));
                     return true;
                 case "menu":
-                    Print(UIManager.Instance.ContextMenuManager.ShowContextMenu(workspace, workspace.ActiveView), 0);
+                    Print(rest.Length == 0 ? UIManager.Instance.ContextMenuManager.ShowContextMenu(workspace, workspace.ActiveView)
+                        : UIManager.Instance.ContextMenuManager.ShowMenu(workspace, workspace.ActiveView, rest), 0);
                     return true;
                 case "toolbar":
                     Print(UIManager.Instance.ContextMenuManager.ShowToolbar(workspace, workspace.ActiveView), 0);
@@ -181,17 +184,9 @@ namespace Example
             }
             else if (view is TableView table)
             {
-                var stack = new List<string>();
                 for (int i = 0; i < table.GridView.Rows.Count; i++)
                 {
-                    var row = table.GridView.Rows[i];
-                    stack.RemoveRange(row.Depth, stack.Count - row.Depth);
-                    stack.Add(row.Cells[0].Text);
-                    string path = string.Join("/", stack);
-                    if (!paths.ContainsKey(path))
-                    {
-                        paths[path] = table.Nodes[i];
-                    }
+                    paths.TryAdd(table.PathOf(i), table.Nodes[i]);
                 }
             }
             return paths;
@@ -202,16 +197,17 @@ namespace Example
             return Paths(view).TryGetValue(path, out object found) ? found : throw new ArgumentException("There is no row " + path + " in " + view.Name + ".");
         }
 
+        /// <summary>Selects rows; a schematic cell is selected as its container and its component.</summary>
         private static void Select(List<string> paths)
         {
             View view = workspace.ActiveView;
-            view.SelectedTags.Clear();
-            foreach (string path in paths)
+            var found = paths.Select(path => Find(view, path)).ToList();
+            if (view is TableView table)
             {
-                object found = Find(view, path);
-                view.SelectedTags.Add(found is TreeNodeInfo node ? node.Tag : found);
+                table.Select(found.Cast<TreeNodeInfo>());
+                return;
             }
-            UIManager.Instance.EventManager.Raise(new UISelectionEvent(view));
+            view.Select(found.SelectMany(tag => tag is DataContainerReference container ? new object[] { container, Schematic.GetComponent(project, container) } : new[] { tag }));
         }
 
         private static void Show(View view)
@@ -389,6 +385,8 @@ namespace Example
                 DesignPointEventSource.GetEventSource().RaiseUpdate(new UpdateEventArgs(designPointUpdate, ActionState.Begin, true));
                 return;
             }
+            var solution = couplingSystem.Components.First(component => project.TryBind<SchematicComponent>(component).ComponentName == "Solution");
+            Melmedex.ProjectSchematic.Commands.UpdateComponentCommand.InvokeAsync(CurrentContext.AsCommandContext, new ProgressMonitor(), solution).WaitForSuspendOrComplete();
             DesignPointEventSource.GetEventSource().RaiseUpdate(new UpdateEventArgs(designPointUpdate, ActionState.Finish, true));
             designPointUpdate = null;
         }

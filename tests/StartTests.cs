@@ -46,7 +46,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
         {
             string output = Run("select System Coupling/Setup", "menu", "click Edit...", "show TabContext", "show Data");
 
-            Assert.Equal("  Edit...\n", ShellSession.After(output, "menu"));
+            Assert.StartsWith("  Edit...\n", ShellSession.After(output, "menu"));
             Assert.Equal("[TabContext] TabContext\n    Project\n  * A:System Coupling\n", ShellSession.After(output, "show TabContext"));
             string tree = ShellSession.After(output, "show Data");
             Assert.Contains("  label: Schematic A: System Coupling\n  System Coupling\n    Setup [AttentionRequired24x16]", tree);

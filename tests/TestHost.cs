@@ -4,6 +4,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
     using System.Linq;
     using System.Text;
     using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants;
+    using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants.BaseClasses;
     using Melmedex.Core.Commands;
     using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.MultiphysicsCoupling.Core;

@@ -21,7 +21,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         {
             // Deletes every selected item; GuiItemCallBack has already made sure all of them are
             // data transfers.
-            Utils.PerformDeleteSelectionsOperation(context.View.GetSelection<Models.SCTagInfo>());
+            Utils.PerformDeleteSelectionsOperation(context.View.GetSelection<SCTagInfo>());
         }
 
         
@@ -32,7 +32,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         public void GuiItemCallBack(GuiInformationContext context)
         {
             context.Visible = context.Enabled = false;
-            var selection = context.View.GetSelection<Models.SCTagInfo>();
+            var selection = context.View.GetSelection<SCTagInfo>();
             if (selection != null && selection.Items != null)
             {
                 var show = true;

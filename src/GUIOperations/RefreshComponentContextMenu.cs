@@ -59,7 +59,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             DataReference systemForComponentQuery = GetSystemForComponentQuery.InvokeAndWait(context.QueryContext, componentsForContainerQuery[0]);
             DataReference component = GetComponentQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery, "Solution");
             // Any one of not updatable, not dirty or system in use disables Refresh.
-            if ((!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || (GetComponentDisplayStateQuery.InvokeAndWait(context.QueryContext, component).State != State.Dirty)) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery))
+            if ((!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || (GetComponentDisplayStateQuery.InvokeAndWait(context.QueryContext, component).State != ProjectSchematic.State.Dirty)) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery))
             {
                 return false;
             }

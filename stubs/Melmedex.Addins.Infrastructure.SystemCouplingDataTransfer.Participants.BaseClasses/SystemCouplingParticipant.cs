@@ -6,6 +6,14 @@ namespace Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants
     using Melmedex.Core.DataModel;
     using Melmedex.Core.DataModel.DataObjects;
 
+    public enum InputOutput
+    {
+        input,
+        output,
+        I = input,
+        O = output,
+    }
+
     public abstract class SystemCouplingParticipant : DataObject
     {
         public string DisplayText { get; set; }

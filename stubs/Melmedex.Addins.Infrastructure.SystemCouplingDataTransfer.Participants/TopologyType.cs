@@ -10,12 +10,4 @@ namespace Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants
         Point,
         Volume,
     }
-
-    public enum InputOutput
-    {
-        input,
-        output,
-        I = input,
-        O = output,
-    }
 }

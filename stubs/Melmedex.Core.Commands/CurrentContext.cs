@@ -24,7 +24,7 @@ namespace Melmedex.Core.Commands
     {
     }
 
-    public interface ICommandContext : IFullContext
+    public interface ICommandContext : IFullContext, IProtectedContext
     {
         IDisposable DisableRecording();
     }

@@ -2,6 +2,7 @@
 namespace Melmedex.Core.DataModel.DataObjects
 {
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.Linq;
     using Melmedex.Core.DataModel.ProjectSystem;
 
@@ -54,10 +55,10 @@ namespace Melmedex.Core.DataModel.DataObjects
 
         public DataContainerReference ContainerReference { get; }
 
-        public List<T> GetDataObjectsByType<T>()
+        public ReadOnlyCollection<T> GetDataObjectsByType<T>()
             where T : DataObject
         {
-            return this.objects.OfType<T>().ToList();
+            return this.objects.OfType<T>().ToList().AsReadOnly();
         }
 
         public IEnumerable<DataObject> GetDataObjects()

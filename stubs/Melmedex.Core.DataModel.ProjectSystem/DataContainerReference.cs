@@ -77,6 +77,12 @@ namespace Melmedex.Core.DataModel.ProjectSystem
 
         /// <summary>The project's folder on disk; each system's files live in a folder of their own below it.</summary>
         public string ProjectDirectory { get; }
+
+        /// <summary>An add-in's folder of a system, e.g. "project/SYS/SC".</summary>
+        public string GetActiveAddinDirectoryPath(string systemDirectory, string addinDirectory)
+        {
+            return System.IO.Path.Combine(this.ProjectDirectory, systemDirectory, addinDirectory);
+        }
     }
 
     /// <summary>The open project: containers and the objects they hold under keys, all in memory.</summary>

@@ -7,6 +7,8 @@ namespace Melmedex.MultiphysicsCoupling.Core.Chart
     using Melmedex.Core.Commands;
     using Melmedex.Core.DataModel;
     using Melmedex.Core.DataModel.ProjectSystem;
+    using Melmedex.Core.Events;
+    using Melmedex.UI;
     using Melmedex.MultiphysicsCoupling.Core.Chart.DataObjects;
     using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
     using Melviren.SceneGraphChart.Nodes;
@@ -32,9 +34,25 @@ namespace Melmedex.MultiphysicsCoupling.Core.Chart
         }
     }
 
-    public class ChartModel
+    public class ChartModel : IEventObserver, IEventFilter
     {
         private readonly List<Action> dirtyHandlers = new List<Action>();
+
+        /// <summary>The scene follows the data: a change in the model's container builds it again.</summary>
+        public ChartModel()
+        {
+            UIManager.Instance.EventManager.Subscribe(this, this);
+        }
+
+        public bool IsMatch(IEvent eventInformation)
+        {
+            return eventInformation is StandardDataEvent data && this.Container != null && data.GetDataEntities().Any(reference => reference.Container == this.Container);
+        }
+
+        public void Receive(IEvent eventInformation)
+        {
+            this.MarkDirty();
+        }
 
         public DataContainerReference Container { get; set; }
 

@@ -22,11 +22,11 @@ namespace Melmedex.MultiphysicsCoupling.Core.Commands
                 DeleteChartVariable.InvokeAndWait(context, chartVariable);
             }
             var settings = context.Project.TryBind<DataObject>(transfer.TransferSettings);
+            transfer.Container.Remove(transfer);
             if (settings != null)
             {
                 settings.Container.Remove(settings);
             }
-            transfer.Container.Remove(transfer);
         }
     }
 

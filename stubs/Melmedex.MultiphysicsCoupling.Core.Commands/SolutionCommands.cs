@@ -32,6 +32,7 @@ namespace Melmedex.MultiphysicsCoupling.Core.Commands
                 Color = color == null ? Colors[chart.Variables.Count % Colors.Length] : Color.Parse(color),
             });
             chart.Variables.Add(variable.GetDataReference());
+            context.Project.RaiseDataEvent("EntityModified", new[] { chartReference }, new[] { "Variables" });
             return variable.GetDataReference();
         }
     }

@@ -196,9 +196,21 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
             return new DataReferenceSet(this.SystemRecords.Keys.Where(reference => reference.IsAlive));
         }
 
+        /// <summary>Whether a participant brings external loads: a static data participant.</summary>
         public bool HasUpstreamExternalLoadContainerReferences()
         {
-            return this.SystemRecords.Count > 0;
+            return this.GetParticipants().Any(participant => !this.Container.Project.Bind<SystemCouplingParticipant>(participant).IsCoSimulation);
+        }
+
+        /// <summary>The containers of the participants' systems, which the coupling takes data from.</summary>
+        public List<Melmedex.Core.DataModel.ProjectSystem.DataContainerReference> GetCoupledClientUpstreamContainerReferences()
+        {
+            var project = this.Container.Project;
+            return this.GetParticipants().Select(participant => project.TryBind<SchematicSystem>(this.SystemRecords[participant]))
+                .Where(system => system != null)
+                .SelectMany(system => system.Components.Select(project.TryBind<SchematicComponent>))
+                .Select(component => component.DataContainer)
+                .ToList();
         }
     }
 
@@ -224,6 +236,11 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
         public bool IsSuppressed { get; set; }
 
         public DataReference TransferSettings { get; set; }
+
+        public static string BuildUniqueDisplayName(Melmedex.Core.DataModel.DataObjects.DataObjectContainer container, string baseName)
+        {
+            return UniqueName(container, "DataTransfer", baseName);
+        }
 
         public override Dictionary<string, string> Errors
         {

@@ -98,6 +98,11 @@ namespace Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects
 
         public List<DataReference> Variables { get; } = new List<DataReference>();
 
+        public static string BuildUniqueDisplayName(Melmedex.Core.DataModel.DataObjects.DataObjectContainer container, string baseName)
+        {
+            return UniqueName(container, "ConvergenceChart", baseName);
+        }
+
         public DataReference AxisX { get; set; }
 
         public DataReference AxisY { get; set; }

@@ -19,6 +19,18 @@ namespace Melmedex.MultiphysicsCoupling.Core.Rules
             return Instance;
         }
 
+        /// <summary>Checks the entity against the rules again and lets the views show its state.</summary>
+        public State Validate(Melmedex.Core.DataModel.DataReference entity)
+        {
+            var target = CurrentContext.AsQueryContext.Project.TryBind<CouplingEntity>(entity);
+            if (target == null)
+            {
+                return State.None;
+            }
+            CurrentContext.AsQueryContext.Project.RaiseDataEvent("EntityModified", new[] { entity });
+            return target.ObjectState;
+        }
+
         /// <summary>Adds the messages of every Setup entity that needs attention, and the warnings of the rest.</summary>
         public static void CheckSCSetupEntitiesStates(DataContainerReference container, List<string> messages, List<string> warnings)
         {
@@ -51,6 +63,30 @@ namespace Melmedex.MultiphysicsCoupling.Core.Rules
                 }
             }
             return messages.Count > before ? State.AttentionRequired : State.UpToDate;
+        }
+    }
+
+    public static class UtilitiesRules
+    {
+        /// <summary>Pairs each output of the source region with an input of the target region of the same physical type.</summary>
+        public static void MatchVariablesForRegions(Melmedex.Core.DataModel.DataReference sourceRegion, Melmedex.Core.DataModel.DataReference targetRegion,
+            out Melmedex.Core.DataModel.DataReferenceSet sourceVariables, out Melmedex.Core.DataModel.DataReferenceSet targetVariables)
+        {
+            var project = CurrentContext.AsQueryContext.Project;
+            var source = project.Bind<SystemCouplingRegion>(sourceRegion);
+            var target = project.Bind<SystemCouplingRegion>(targetRegion);
+            sourceVariables = new Melmedex.Core.DataModel.DataReferenceSet();
+            targetVariables = new Melmedex.Core.DataModel.DataReferenceSet();
+            foreach (var output in source.OutputVariables)
+            {
+                string type = project.TryBind<SystemCouplingVariable>(output)?.PhysicalType;
+                var input = target.InputVariables.FirstOrDefault(candidate => project.TryBind<SystemCouplingVariable>(candidate)?.PhysicalType == type);
+                if (input != null)
+                {
+                    sourceVariables.Add(output);
+                    targetVariables.Add(input);
+                }
+            }
         }
     }
 

@@ -21,6 +21,11 @@ namespace Melmedex.MultiphysicsCoupling.Core
             return control != null && control.EngineVersion == 1;
         }
 
+        public static State GetComponentDisplayState(DataContainerReference container)
+        {
+            return container.Type == SCConstants.SolutionContainerType ? CouplingRun.DisplayState(container) : GetComponentState(container);
+        }
+
         /// <summary>A Setup whose entities need attention says so; otherwise the component's own state.</summary>
         public static State GetComponentState(DataContainerReference container)
         {

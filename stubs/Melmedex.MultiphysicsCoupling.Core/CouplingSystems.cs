@@ -8,9 +8,12 @@ namespace Melmedex.MultiphysicsCoupling.Core
     using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
     using Melmedex.ProjectSchematic;
+    using Melmedex.UI;
 
     public static class CouplingSystems
     {
+        private static readonly SolutionStateListener StateListener = new SolutionStateListener();
+
         /// <summary>A System Coupling system with its Setup and Solution cells and their default entities.</summary>
         public static SchematicSystem Create(Project project, string displayText)
         {
@@ -26,10 +29,25 @@ namespace Melmedex.MultiphysicsCoupling.Core
             setupObjects.Add(new ExpertSettingsEntity { DisplayText = "Expert Settings" });
             setupObjects.Add(new IntermediateResultFilesOutputControls { DisplayText = "Intermediate Restart Data Output" });
             CouplingData.Get(project, solution).Add(new SolutionInformationEntity { DisplayText = "Solution Information", IsDefault = true });
+            CouplingData.Get(project, solution).Add(new SolutionConnectionsDataObject { DisplayText = "Solution Connections" });
+            CouplingData.Get(project, solution).Add(new SolutionComponentPropertiesEntity { DisplayText = "Solution Properties" });
             foreach (var reference in system.Components)
             {
                 var component = project.TryBind<SchematicComponent>(reference);
                 component.State = component.ComponentName == "Setup" ? State.UpToDate : State.Pending;
+            }
+            Schematic.GetComponent(project, solution).Sources.Add(setup);
+            Schematic.Handlers[SCConstants.SolutionContainerType] = new ComponentHandler
+            {
+                Update = CouplingRun.Update,
+                Reset = CouplingRun.Reset,
+                Clean = CouplingRun.Clean,
+                DisplayState = CouplingRun.DisplayState,
+                CanUpdate = solution => Addin.GetComponentState(Commands.CommandUtilities.GetOtherCouplingContainer(solution, "Setup")) != State.AttentionRequired,
+            };
+            if (!UIManager.Instance.EventManager.IsObserverSubscribed(StateListener, StateListener))
+            {
+                UIManager.Instance.EventManager.Subscribe(StateListener, StateListener);
             }
             return system;
         }
@@ -47,6 +65,10 @@ namespace Melmedex.MultiphysicsCoupling.Core
             participant.Name = name;
             objects.Add(participant);
             objects.GetDataObjectsByType<ParticipantConnectionsDataObject>().Single().SystemRecords[participant.GetDataReference()] = system.GetDataReference();
+            var participantCell = project.TryBind<SchematicComponent>(system.Components[0]);
+            participantCell.State = State.UpToDate;
+            Schematic.GetComponent(project, setup).Sources.Add(participantCell.DataContainer);
+            project.RaiseDataEvent("EntityModified", new[] { objects.GetDataObjectsByType<ParticipantConnectionsDataObject>().Single().GetDataReference() });
             return participant;
         }
 
@@ -73,6 +95,44 @@ namespace Melmedex.MultiphysicsCoupling.Core
         {
             return CouplingData.Get(project, setup).GetDataObjectsByType<SystemCouplingParticipant>().FirstOrDefault(p => p.DisplayText == name)
                 ?? throw new ArgumentException("There is no participant " + name + ".");
+        }
+    }
+}
+
+namespace Melmedex.MultiphysicsCoupling.Core
+{
+    using System.Linq;
+    using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants.BaseClasses;
+    using Melmedex.Core.Commands;
+    using Melmedex.Core.Events;
+    using Melmedex.MultiphysicsCoupling.Core.DataModel.DataObjects;
+    using Melmedex.ProjectSchematic;
+
+    /// <summary>The core's rules for the Solution's state: upstream data that changes after a run makes it wait for a refresh, and an edited setup makes it out of date.</summary>
+    internal class SolutionStateListener : IEventObserver, IEventFilter
+    {
+        public bool IsMatch(IEvent eventInformation)
+        {
+            return eventInformation.Topic == "Data";
+        }
+
+        public void Receive(IEvent eventInformation)
+        {
+            var project = CurrentContext.AsQueryContext.Project;
+            foreach (var reference in ((StandardDataEvent)eventInformation).GetDataEntities().Where(r => r.Container.Type == SCConstants.SetupContainerType))
+            {
+                var solution = Commands.CommandUtilities.GetOtherCouplingContainer(reference.Container, "Solution");
+                var component = Schematic.GetComponent(project, solution);
+                bool upstream = reference.Type == nameof(SystemCouplingRegion) || reference.Type == nameof(SystemCouplingVariable) || reference.Type == "CouplingPartcipantConnectionsDataObject";
+                if (upstream && CouplingRun.LastStep(solution) > 0 && component.State != State.RefreshRequired)
+                {
+                    CouplingRun.SetState(CurrentContext.AsCommandContext, solution, State.RefreshRequired);
+                }
+                else if (!upstream && component.State == State.UpToDate)
+                {
+                    CouplingRun.SetState(CurrentContext.AsCommandContext, solution, State.Pending);
+                }
+            }
         }
     }
 }

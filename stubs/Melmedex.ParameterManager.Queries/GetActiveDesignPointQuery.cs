@@ -1,16 +1,25 @@
-// Stand-in for the host's parameter manager: the design point being worked on.
+// Stand-in for the host's parameter manager: the project's design point being worked on.
 namespace Melmedex.ParameterManager.Queries
 {
+    using System.Linq;
+    using Melmedex.Core.Commands;
     using Melmedex.Core.DataModel;
+    using Melmedex.Core.DataModel.DataObjects;
+    using Melmedex.ProjectSchematic;
+
+    public class DesignPoint : DataObject
+    {
+        public string DisplayText { get; set; }
+    }
 
     public static class GetActiveDesignPointQuery
     {
-        /// <summary>The shell's project has one design point, the current one.</summary>
-        public static DataReference ActiveDesignPoint { get; set; }
-
+        /// <summary>The project has one design point, "DP 0", made with the first ask.</summary>
         public static DataReference InvokeAndWait()
         {
-            return ActiveDesignPoint;
+            var objects = Schematic.GetObjects(CurrentContext.AsQueryContext.Project);
+            var designPoint = objects.GetDataObjectsByType<DesignPoint>().FirstOrDefault() ?? objects.Add(new DesignPoint { DisplayText = "DP 0" });
+            return designPoint.GetDataReference();
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the host application's project schematic: systems, their components (cells) and the data containers behind them.
 namespace Melmedex.ProjectSchematic
 {
+    using System;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
@@ -37,7 +38,27 @@ namespace Melmedex.ProjectSchematic
         public List<DataReference> Components { get; } = new List<DataReference>();
     }
 
-    public class SchematicComponent : DataObject
+    /// <summary>A selected cell of the schematic.</summary>
+    public interface IComponentSelection
+    {
+        string ComponentName { get; }
+    }
+
+    /// <summary>What the add-in that owns a kind of container does for its cells: update, reset, clean, and the state it shows.</summary>
+    public class ComponentHandler
+    {
+        public Action<Melmedex.Core.Commands.ICommandContext, DataContainerReference, bool> Update { get; set; }
+
+        public Action<Melmedex.Core.Commands.ICommandContext, DataContainerReference> Reset { get; set; }
+
+        public Action<Melmedex.Core.Commands.ICommandContext, DataContainerReference> Clean { get; set; }
+
+        public Func<DataContainerReference, State> DisplayState { get; set; }
+
+        public Func<DataContainerReference, bool> CanUpdate { get; set; }
+    }
+
+    public class SchematicComponent : DataObject, IComponentSelection
     {
         public override string TypeName
         {
@@ -52,6 +73,9 @@ namespace Melmedex.ProjectSchematic
         public DataContainerReference DataContainer { get; set; }
 
         public State State { get; set; } = State.NotUpdated;
+
+        /// <summary>The containers whose data flows into this cell.</summary>
+        public List<DataContainerReference> Sources { get; } = new List<DataContainerReference>();
     }
 
     /// <summary>The schematic of the open project, kept in a container of its own.</summary>
@@ -60,6 +84,9 @@ namespace Melmedex.ProjectSchematic
         public const string ContainerType = "Melmedex.ProjectSchematic:Schematic";
 
         private const string Key = "Schematic";
+
+        /// <summary>The add-ins' handlers of their cells, by container type.</summary>
+        public static Dictionary<string, ComponentHandler> Handlers { get; } = new Dictionary<string, ComponentHandler>();
 
         public static DataObjectContainer GetObjects(Project project)
         {

@@ -48,6 +48,27 @@ namespace Melmedex.UI.Toolkit
         public string[] Options { get; set; }
     }
 
+    /// <summary>A cell of text the user can edit in place.</summary>
+    public class GridViewTextCell : GridViewCell
+    {
+        private readonly System.Action<string> commit;
+
+        public GridViewTextCell(System.Action<string> commit)
+        {
+            this.commit = commit;
+        }
+
+        /// <summary>The user types the new text: the next queued answer; none queued leaves the cell as it was.</summary>
+        public void BeginEdit(bool selectAll)
+        {
+            string text = DialogAnswers.Next("Edit: " + this.Text);
+            if (text != null && !this.ReadOnly)
+            {
+                this.commit(text);
+            }
+        }
+    }
+
     /// <summary>The rows shown under one parent row; they are visible while it is expanded.</summary>
     public class GridViewGroup
     {
@@ -86,6 +107,9 @@ namespace Melmedex.UI.Toolkit
     public class GridView
     {
         public List<GridViewRow> Rows { get; } = new List<GridViewRow>();
+
+        /// <summary>The cells the user selected: the first cell of each selected row.</summary>
+        public List<GridViewCell> SelectedCells { get; } = new List<GridViewCell>();
 
         public IEnumerable<GridViewCell> Cells
         {

@@ -8,6 +8,7 @@ namespace Melmedex.UI.Toolkit
     {
         None,
         OK,
+        Ok = OK,
         Cancel,
         Yes,
         No,
@@ -77,13 +78,39 @@ namespace Melmedex.UI.Toolkit
 
 namespace Melmedex.UI.Toolkit
 {
+    using System;
+
     public static class FileDialog
     {
-        /// <summary>The queued answer is the chosen file; none queued is Cancel.</summary>
-        public static DialogResult ShowOpenDialog(Window owner, out string path, string title)
+        /// <summary>The queued answer is the chosen file; none queued, or "cancel", is Cancel.</summary>
+        public static DialogResult ShowOpenDialog(Window owner, out string fileName, string title)
         {
-            path = DialogAnswers.Next("Open: " + title);
-            return string.IsNullOrEmpty(path) || path == "cancel" ? DialogResult.Cancel : DialogResult.OK;
+            return Choose("Open: " + title, out fileName);
+        }
+
+        public static DialogResult ShowOpenDialog(string initialFileOrDirectory, out string fileName)
+        {
+            return Choose("Open: a file in " + initialFileOrDirectory, out fileName);
+        }
+
+        internal static DialogResult Choose(string shown, out string path)
+        {
+            path = DialogAnswers.Next(shown);
+            if (string.IsNullOrEmpty(path) || path.Equals("cancel", StringComparison.OrdinalIgnoreCase))
+            {
+                path = null;
+                return DialogResult.Cancel;
+            }
+            return DialogResult.OK;
+        }
+    }
+
+    public static class FolderBrowserDialog
+    {
+        /// <summary>The queued answer is the chosen folder; none queued, or "cancel", is Cancel.</summary>
+        public static DialogResult ShowFolderBrowserDialog(Window owner, string initialFolder, out string selectedFolder)
+        {
+            return FileDialog.Choose("Choose a folder (from " + initialFolder + ")", out selectedFolder);
         }
     }
 }

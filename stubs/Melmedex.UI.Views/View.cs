@@ -43,6 +43,9 @@ namespace Melmedex.UI.Views
 
         public Workspace Workspace { get; set; }
 
+        /// <summary>Whether the view is shown in its workpage.</summary>
+        public bool Visible { get; set; } = true;
+
         /// <summary>Whether the view must be drawn again.</summary>
         public bool Dirty { get; set; }
 
@@ -73,6 +76,14 @@ namespace Melmedex.UI.Views
                     value.Hook(this);
                 }
             }
+        }
+
+        /// <summary>The user selects these objects; the selection event is raised.</summary>
+        public void Select(IEnumerable<object> tags)
+        {
+            this.SelectedTags.Clear();
+            this.SelectedTags.AddRange(tags);
+            UIManager.Instance.EventManager.Raise(new UISelectionEvent(this));
         }
 
         /// <summary>The tags of the selected rows.</summary>

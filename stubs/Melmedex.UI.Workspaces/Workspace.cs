@@ -7,6 +7,11 @@ namespace Melmedex.UI.Workspaces
     using Melmedex.UI.Toolkit;
     using Melmedex.UI.Views;
 
+    public class FrameWindow
+    {
+        public Window Window { get; } = new Window();
+    }
+
     public class Workspace
     {
         /// <summary>How a view of a given name is made when a workspace is first asked for it.</summary>
@@ -38,6 +43,39 @@ namespace Melmedex.UI.Workspaces
         }
 
         public View ActiveView { get; set; }
+
+        public FrameWindow FrameWindow { get; } = new FrameWindow();
+
+        /// <summary>The status bar's messages by their owner's key.</summary>
+        public Dictionary<string, string> Status { get; } = new Dictionary<string, string>();
+
+        /// <summary>Raised when a status message is shown.</summary>
+        public event Action<string> StatusShown;
+
+        public static void ActivateView(string viewName)
+        {
+            Current.GetView(viewName, true).Visible = true;
+        }
+
+        public static void DeactivateView(string viewName)
+        {
+            var view = Current.GetView(viewName);
+            if (view != null)
+            {
+                view.Visible = false;
+            }
+        }
+
+        public void SetStatus(string key, string message, Image image)
+        {
+            this.Status[key] = message;
+            this.StatusShown?.Invoke(message);
+        }
+
+        public void ClearStatus(string key)
+        {
+            this.Status.Remove(key);
+        }
 
         public IEnumerable<View> Views
         {

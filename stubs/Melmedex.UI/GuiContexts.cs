@@ -30,6 +30,9 @@ namespace Melmedex.UI
         public bool Checked { get; set; }
 
         public string Text { get; set; }
+
+        /// <summary>The name of the image the item shows.</summary>
+        public string Image { get; set; }
     }
 
     /// <summary>Given to an operation when the user runs it.</summary>

@@ -3,8 +3,13 @@ namespace Melmedex.UI
 {
     using Melmedex.UI.Interfaces;
 
-    public abstract class GuiOperation : IGuiOperation
+    public abstract class GuiOperation : IGuiOperation, IGuiOperationContainer
     {
         public abstract void Invoke(GuiOperationContext context);
+
+        /// <summary>Visible and enabled unless the operation says otherwise.</summary>
+        public virtual void GuiItemCallBack(GuiInformationContext context)
+        {
+        }
     }
 }

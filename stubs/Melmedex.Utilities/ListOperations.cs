@@ -15,7 +15,12 @@ namespace Melmedex.Utilities
         /// <summary>The first item; throws when there is none.</summary>
         public static T First<T>(IEnumerable<T> items)
         {
-            return items.First();
+            return Enumerable.First(items);
+        }
+
+        public static T First<T>(this IList<T> items)
+        {
+            return items[0];
         }
     }
 }
