@@ -77,6 +77,7 @@ namespace Example
                 var tabBefore = workspace.CurrentTab;
                 try
                 {
+                    using (project.BeginChanges())
                     if (!Run(line))
                     {
                         Console.WriteLine("unknown command: " + line);

@@ -9,13 +9,19 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
     {
         public static string Run(params string[] commands)
         {
+            return RunWith(false, commands);
+        }
+
+        /// <summary>Runs the shell with the core's beta features on or off.</summary>
+        public static string RunWith(bool beta, params string[] commands)
+        {
             var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
             {
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 UseShellExecute = false,
             };
-            start.Environment.Remove("MELMEDEX_SC_BETA");
+            start.Environment["MELMEDEX_SC_BETA"] = beta ? "1" : "0";
             using (var process = Process.Start(start))
             {
                 process.StandardInput.Write(string.Join("\n", commands) + "\n");
@@ -26,10 +32,20 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
             }
         }
 
-        /// <summary>What the shell printed for the command at that index (counting from 0).</summary>
+        /// <summary>What the shell printed for the last run of the command.</summary>
         public static string After(string output, string command)
         {
-            int start = output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal);
+            return Printed(output, command, output.LastIndexOf("> " + command + "\n", StringComparison.Ordinal));
+        }
+
+        /// <summary>What the shell printed for the first run of the command.</summary>
+        public static string First(string output, string command)
+        {
+            return Printed(output, command, output.IndexOf("> " + command + "\n", StringComparison.Ordinal));
+        }
+
+        private static string Printed(string output, string command, int start)
+        {
             if (start < 0)
             {
                 throw new ArgumentException("The command '" + command + "' did not run:\n" + output);

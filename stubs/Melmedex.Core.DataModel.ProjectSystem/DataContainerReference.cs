@@ -100,10 +100,53 @@ namespace Melmedex.Core.DataModel.ProjectSystem
 
         public ProjectFileManager FileManager { get; }
 
+        private readonly List<Action> pendingEvents = new List<Action>();
+
+        private int changeDepth;
+
         /// <summary>Tells the host that objects were created, deleted or changed ("EntitiesCreated", "EntitiesDeleted", "EntityModified").</summary>
         public void RaiseDataEvent(string name, IReadOnlyList<DataReference> references, IList<string> properties = null)
         {
-            Melmedex.UI.UIManager.Instance.DataChanged(name, references, properties);
+            Action raise = () => Melmedex.UI.UIManager.Instance.DataChanged(name, references, properties);
+            if (this.changeDepth > 0)
+            {
+                this.pendingEvents.Add(raise);
+                return;
+            }
+            raise();
+        }
+
+        /// <summary>One user action: its data events are told when it ends, on its finished data.</summary>
+        public IDisposable BeginChanges()
+        {
+            this.changeDepth++;
+            return new Changes(this);
+        }
+
+        private sealed class Changes : IDisposable
+        {
+            private Project project;
+
+            public Changes(Project project)
+            {
+                this.project = project;
+            }
+
+            public void Dispose()
+            {
+                if (this.project == null || --this.project.changeDepth > 0)
+                {
+                    this.project = null;
+                    return;
+                }
+                var events = this.project.pendingEvents.ToList();
+                this.project.pendingEvents.Clear();
+                this.project = null;
+                foreach (var raise in events)
+                {
+                    raise();
+                }
+            }
         }
 
         public DataContainerReference CreateContainer(string type, string name)
