@@ -41,15 +41,6 @@ namespace Melmedex.Addins.Infrastructure.Events
             this.EntityModified?.Invoke(this, new FrameworkEventArgs(eventInformation));
         }
 
-        public void RaiseDesignPointChanged(IEvent eventInformation)
-        {
-            this.DesignPointChanged?.Invoke(this, new FrameworkEventArgs(eventInformation));
-        }
-
-        public void RaiseProjectAboutToReplace(IEvent eventInformation)
-        {
-            this.ProjectAboutToReplace?.Invoke(this, new FrameworkEventArgs(eventInformation));
-        }
     }
 
     public enum ActionState

@@ -157,12 +157,6 @@ namespace Melmedex.Core.DataModel.ProjectSystem
             return container;
         }
 
-        public void DeleteContainer(DataContainerReference container)
-        {
-            this.containers.Remove(container);
-            this.containerObjects.Remove(container);
-        }
-
         public bool HasContainer(DataContainerReference container)
         {
             return this.containers.Contains(container);

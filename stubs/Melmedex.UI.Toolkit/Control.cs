@@ -85,22 +85,6 @@ namespace Melmedex.UI.Toolkit
         {
         }
 
-        public void Focus()
-        {
-            this.OnGotFocus(new EventArgs());
-        }
-
-        public void PressKey(KeyEventArgs args)
-        {
-            this.KeyDown?.Invoke(this, args);
-        }
-
-        public void Click()
-        {
-            this.MouseDown?.Invoke(this, new MouseEventArgs());
-            this.MouseUp?.Invoke(this, new MouseEventArgs());
-        }
-
         protected virtual void OnGotFocus(EventArgs args)
         {
         }

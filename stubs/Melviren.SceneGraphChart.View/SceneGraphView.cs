@@ -24,12 +24,6 @@ namespace Melviren.SceneGraphChart.View
 
         public bool IsDisposed { get; private set; }
 
-        /// <summary>The tooltip for what lies under the pointer.</summary>
-        public string ToolTipAt(HitRecord record)
-        {
-            return this.TooltipDelegate == null ? string.Empty : this.TooltipDelegate(record);
-        }
-
         public void ClearSelection<T>()
         {
         }
