@@ -72,7 +72,7 @@ namespace Melmedex.UI.ContextMenuManager
             string tabSourceType = (workspace.CurrentTab?.Source as Melmedex.Core.DataModel.ProjectSystem.DataContainerReference)?.Type;
             return Sort(this.Collect<ToolbarButtonAttribute>(workspace, view, (type, source) =>
             {
-                var applicable = type.GetCustomAttribute<ApplicableViewAttribute>();
+                var applicable = type.GetCustomAttribute<ApplicableViewAttribute>(false);
                 return applicable == null || applicable.TabSourceType == tabSourceType;
             }, attribute => attribute.Priority));
         }
@@ -80,7 +80,7 @@ namespace Melmedex.UI.ContextMenuManager
         /// <summary>The entries of a main menu, e.g. "View".</summary>
         public List<MenuItem> ShowMenu(Workspace workspace, View view, string menu)
         {
-            return Sort(this.Collect<MenuEntryAttribute>(workspace, view, (type, source) => type.GetCustomAttribute<MenuEntryAttribute>().Menu == menu, attribute => attribute.Priority));
+            return Sort(this.Collect<MenuEntryAttribute>(workspace, view, (type, source) => type.GetCustomAttribute<MenuEntryAttribute>(false).Menu == menu, attribute => attribute.Priority));
         }
 
         public void AddDynamicEntity(MenuEntityType type, string text, bool isChecked, string imageName, ImageLibrary images, float priority,
@@ -106,6 +106,14 @@ namespace Melmedex.UI.ContextMenuManager
             {
                 this.AddDynamicEntity(MenuEntityType.MenuItem, entry.Name, false, null, images, priority, location, entry.GuiOperation, false, sorted);
             }
+        }
+
+        /// <summary>Before an operation decides, it is shown where its [Visibility] says: tree and data view operations only in table views.</summary>
+        private static bool ShownByDefault(Type type, View view)
+        {
+            var visibility = type.GetCustomAttribute<VisibilityAttribute>(false);
+            bool treeOnly = visibility != null && (visibility.TreeContext || (visibility.Options & (AttributeOptions.DataViewSelection | AttributeOptions.AppliesToTreeView)) != 0);
+            return !treeOnly || view is TableView;
         }
 
         private static List<MenuItem> Sort(List<MenuItem> items)
@@ -140,14 +148,14 @@ namespace Melmedex.UI.ContextMenuManager
             where TAttribute : Attribute
         {
             var items = new List<MenuItem>();
-            foreach (Type type in this.operationTypes.Where(type => type.GetCustomAttribute<TAttribute>() != null && applies(type, null)))
+            foreach (Type type in this.operationTypes.Where(type => type.GetCustomAttribute<TAttribute>(false) != null && applies(type, null)))
             {
                 if (!this.operations.TryGetValue(type, out object operation))
                 {
                     operation = Activator.CreateInstance(type);
                     this.operations[type] = operation;
                 }
-                var information = new GuiInformationContext(workspace, view) { Text = type.GetCustomAttribute<GuiOperationAttribute>().Text };
+                var information = new GuiInformationContext(workspace, view) { Text = type.GetCustomAttribute<GuiOperationAttribute>().Text, Visible = ShownByDefault(type, view) };
                 (operation as IGuiOperationContainer)?.GuiItemCallBack(information);
                 if (information.Visible)
                 {
@@ -156,7 +164,7 @@ namespace Melmedex.UI.ContextMenuManager
                         Text = information.Text,
                         Enabled = information.Enabled,
                         Checked = information.Checked,
-                        Priority = priority(type.GetCustomAttribute<TAttribute>()),
+                        Priority = priority(type.GetCustomAttribute<TAttribute>(false)),
                         Operation = (IGuiOperation)operation,
                     });
                 }
