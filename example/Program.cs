@@ -100,6 +100,10 @@ namespace Example
                     }
                 }
             }
+            if (Directory.Exists(directory))
+            {
+                Directory.Delete(directory, true);
+            }
             return 0;
         }
 
