@@ -31,11 +31,11 @@ namespace Melmedex.MultiphysicsCoupling.Core.Rules
             return target.ObjectState;
         }
 
-        /// <summary>Adds the messages of every Setup entity that needs attention, and the warnings of the rest.</summary>
+        /// <summary>Adds the messages of every Setup entity that needs attention; transfers and their settings are checked with the Data Transfers folder.</summary>
         public static void CheckSCSetupEntitiesStates(DataContainerReference container, List<string> messages, List<string> warnings)
         {
             var objects = CouplingData.Get(CurrentContext.AsQueryContext.Project, container);
-            foreach (var entity in objects.GetDataObjects().OfType<CouplingEntity>().Where(entity => !(entity is DataTransferEntity)))
+            foreach (var entity in objects.GetDataObjects().OfType<CouplingEntity>().Where(entity => !(entity is DataTransferEntity) && !(entity is DataTransferSettingsEntity)))
             {
                 messages.AddRange(entity.Errors.Values);
             }
