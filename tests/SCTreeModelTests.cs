@@ -99,5 +99,25 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
             Assert.Contains("      ToStatic (Beta) {Transfers to a static data participant are a Beta feature.}\n", rows);
             Assert.Contains("    Participants\n", rows);
         }
+
+        [Fact]
+        public void SettingsThatBreakTheRulesMarkTheirRowsAndTheSetup()
+        {
+            var host = new TestHost().WithTwoParticipants();
+            AddTransfer(host, "Force Transfer", true);
+            var objects = CouplingData.Get(host.Project, host.Setup);
+            objects.GetDataObjectsByType<AnalysisSettingsEntity>()[0].MaximumIteration = 0;
+            var output = objects.GetDataObjectsByType<IntermediateResultFilesOutputControls>()[0];
+            output.OutputFrequency = OutputFrequencyType.StepInterval;
+            output.StepInterval = 0;
+
+            string rows = TestHost.Rows(Show(host));
+
+            Assert.Contains("  Setup [AttentionRequired24x16] {Maximum Iterations must not be less than Minimum Iterations.; The Step Interval must be at least 1.}\n", rows);
+            Assert.Contains("    Analysis Settings [AttentionRequired24x16] {Maximum Iterations must not be less than Minimum Iterations.}\n", rows);
+            Assert.Contains("    Execution Control [AttentionRequired24x16] {The Step Interval must be at least 1.}\n", rows);
+            Assert.Contains("      Intermediate Restart Data Output [AttentionRequired24x16] {The Step Interval must be at least 1.}\n", rows);
+            Assert.Contains("    Data Transfers\n", rows);
+        }
     }
 }
