@@ -7,7 +7,6 @@ namespace Melmedex.MultiphysicsCoupling.Core.Commands
     using Melmedex.Addins.Infrastructure.SystemCouplingDataTransfer.Participants.BaseClasses;
     using Melmedex.Core.Commands;
     using Melmedex.Core.DataModel;
-    using Melmedex.Core.DataModel.DataObjects;
     using Melmedex.Core.DataModel.ProjectSystem;
     using Melmedex.Core.ProgressMonitoring;
     using Melmedex.MultiphysicsCoupling.Core.Chart.DataObjects;
@@ -63,11 +62,8 @@ namespace Melmedex.MultiphysicsCoupling.Core.Commands
             }
             foreach (var transfer in objects.GetDataObjectsByType<DataTransferEntity>().Where(transfer => !transfer.IsSuppressed))
             {
-                string Name(DataReference reference) => project.TryBind<DataObject>(reference)?.Name ?? "?";
                 var transferSettings = project.TryBind<DataTransferSettingsEntity>(transfer.TransferSettings);
-                text.Append("DataTransfer ").Append(transfer.DisplayText).Append(": ")
-                    .Append(Name(transfer.SourceParticipant)).Append(':').Append(Name(transfer.SourceRegion)).Append(':').Append(Name(transfer.SourceVariable)).Append(" to ")
-                    .Append(Name(transfer.TargetParticipant)).Append(':').Append(Name(transfer.TargetRegion)).Append(':').Append(Name(transfer.TargetVariable))
+                text.Append("DataTransfer ").Append(transfer.DisplayText).Append(": ").Append(CouplingRun.Describe(project, transfer))
                     .Append(", under-relaxation ").Append(transferSettings?.UnderRelaxationFactor).Append(", convergence target ").Append(transferSettings?.ConvergenceTarget).Append('\n');
             }
             Directory.CreateDirectory(folder);

@@ -37,27 +37,19 @@ namespace Melmedex.MultiphysicsCoupling.Core.Commands
             var transfer = context.Project.Bind<DataTransferEntity>(transferReference);
             var settings = context.Project.TryBind<DataTransferSettingsEntity>(transfer.TransferSettings);
             string name = DataTransferEntity.BuildUniqueDisplayName(transfer.Container, "Data Transfer");
-            var copySettings = transfer.Container.Add(new DataTransferSettingsEntity
+            var copyReference = CreateDataTransfer.InvokeAndWait(context, transferReference.Container, name, transfer.SourceParticipant, transfer.SourceRegion,
+                transfer.SourceVariable, transfer.TargetParticipant, transfer.TargetRegion, transfer.TargetVariable);
+            var copy = context.Project.Bind<DataTransferEntity>(copyReference);
+            copy.IsSuppressed = transfer.IsSuppressed;
+            var copySettings = context.Project.Bind<DataTransferSettingsEntity>(copy.TransferSettings);
+            if (settings != null)
             {
-                DisplayText = name,
-                TransferAt = settings?.TransferAt ?? TransferAtType.StartOfIteration,
-                UnderRelaxationFactor = settings?.UnderRelaxationFactor ?? 1.0,
-                ConvergenceTarget = settings?.ConvergenceTarget ?? 0.01,
-                Ramping = settings?.Ramping ?? RampingType.None,
-            });
-            return transfer.Container.Add(new DataTransferEntity
-            {
-                Name = name,
-                DisplayText = name,
-                SourceParticipant = transfer.SourceParticipant,
-                SourceRegion = transfer.SourceRegion,
-                SourceVariable = transfer.SourceVariable,
-                TargetParticipant = transfer.TargetParticipant,
-                TargetRegion = transfer.TargetRegion,
-                TargetVariable = transfer.TargetVariable,
-                IsSuppressed = transfer.IsSuppressed,
-                TransferSettings = copySettings.GetDataReference(),
-            }).GetDataReference();
+                copySettings.TransferAt = settings.TransferAt;
+                copySettings.UnderRelaxationFactor = settings.UnderRelaxationFactor;
+                copySettings.ConvergenceTarget = settings.ConvergenceTarget;
+                copySettings.Ramping = settings.Ramping;
+            }
+            return copyReference;
         }
     }
 

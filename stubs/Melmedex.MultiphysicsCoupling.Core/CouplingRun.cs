@@ -210,9 +210,10 @@ namespace Melmedex.MultiphysicsCoupling.Core
             }
         }
 
-        private static string Describe(Project project, DataTransferEntity transfer)
+        /// <summary>The transfer's ends by name, "participant:region:variable to participant:region:variable"; a missing end reads "?".</summary>
+        public static string Describe(Project project, DataTransferEntity transfer)
         {
-            string Name(DataReference reference) => project.TryBind<Melmedex.Core.DataModel.DataObjects.DataObject>(reference)?.Name;
+            string Name(DataReference reference) => project.TryBind<Melmedex.Core.DataModel.DataObjects.DataObject>(reference)?.Name ?? "?";
             return Name(transfer.SourceParticipant) + ":" + Name(transfer.SourceRegion) + ":" + Name(transfer.SourceVariable) + " to "
                 + Name(transfer.TargetParticipant) + ":" + Name(transfer.TargetRegion) + ":" + Name(transfer.TargetVariable);
         }
