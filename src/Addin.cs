@@ -133,8 +133,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     {
                         images.AddImagesFromDirectory(additionalImageDirectory);
                     }
-                    else
+                    else if (!Directory.Exists(imageDirectory))
                     {
+                        // No image folder was found; the library is not kept, so every call fails alike.
+                        images = null;
                         throw new Exception();
                     }
                 }
@@ -1024,8 +1026,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         }
 
         /// <summary>
-        /// Handle any ActiveLayoutChangedEvents. When entering into SystemCoupling "SystemCoupling.LayoutFile.wbdat"
-        /// .Create the required data information, to be displayed in the SC workspace.
+        /// Handle any ActiveLayoutChangedEvents. When leaving SystemCoupling "SystemCoupling.LayoutFile.wbdat"
+        /// the SC edit mode ends; entering it is handled by HandleActiveTabContextChangedEvent.
         /// </summary>
         /// <param name="eventInformation">IEvent instance.</param>
         private static void HandleActiveLayoutChangedEvent(IEvent eventInformation)
@@ -1050,10 +1052,6 @@ namespace Melmedex.MultiphysicsCoupling.GUI
             if (activeLayoutChangedEvent.NewLayout != SystemCouplingWorkpage)
             {
                 // the "tick out" of the SC edit mode occurs in this case
-                Addin.EndEditing(workspace);
-            }
-            else
-            {
                 Addin.EndEditing(workspace);
             }
         }

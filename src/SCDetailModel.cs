@@ -383,11 +383,6 @@ namespace Melmedex.MultiphysicsCoupling.GUI
             }
 
             List<TreeNodeInfo> children = new List<TreeNodeInfo>();
-            // A multi-selection that starts with a data transfer produces no rows at this level.
-            if (entityRefs.Count > 1 && entityRefs[0].Type == "DataTransfer")
-            {
-                yield break;
-            }
 
             // Each matched entity overwrites the previous result, so only the last one's rows are
             // returned. The per-type builders already walk all of entityRefs on their own.
@@ -2373,12 +2368,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 {
                     case ESelectionType.eAnalysisSettingsAnalysisType:
                         CoupledAnalysisType typeAnalysis;
-                        // Any text other than the General or Transient label is taken as Harmonic.
-                        if (value == AnalysisTypeStrings[CoupledAnalysisType.General])
+                        // Any text other than the General or Transient label, with or without its
+                        // Beta suffix, is taken as Harmonic.
+                        if (value == AnalysisTypeStrings[CoupledAnalysisType.General] || value == Message.Format("{0} (Beta)", AnalysisTypeStrings[CoupledAnalysisType.General]))
                         {
                             typeAnalysis = CoupledAnalysisType.General;
                         }
-                        else if (value == AnalysisTypeStrings[CoupledAnalysisType.Transient])
+                        else if (value == AnalysisTypeStrings[CoupledAnalysisType.Transient] || value == Message.Format("{0} (Beta)", AnalysisTypeStrings[CoupledAnalysisType.Transient]))
                         {
                             typeAnalysis = CoupledAnalysisType.Transient;
                         }

@@ -81,9 +81,14 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         /// <param name="file">Solution Information Item</param>
         internal void SubscribeToLog(SolutionInformationModel file)
         {
-            // The file is replaced even when it is the same one, while the handler is attached
-            // only once per file, so calling this repeatedly for one file does not cause duplicate
+            // A different file's handler is detached first, while the handler is attached only
+            // once per file, so calling this repeatedly for one file does not cause duplicate
             // updates.
+            if (this.InformationFile != file)
+            {
+                this.Unsubscribe();
+            }
+
             this.InformationFile = file;
 
             if (!InformationFile.IsSubscribed(LogFile_LogModified))

@@ -90,6 +90,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
 
             Assert.Equal(7, settings.MaximumIteration);
             Assert.Equal(CoupledAnalysisType.Transient, settings.AnalysisType);
+            view.Model.SetCellData(Row(view, "Analysis Type"), 1, "General (Beta)");
+            Assert.Equal(CoupledAnalysisType.General, settings.AnalysisType);
         }
 
         [Fact]

@@ -49,22 +49,26 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Tests
         [Fact]
         public void CreateDataTransferOnTwoRegionsPairsMatchingVariablesBothWays()
         {
-            string output = Run(WithTransfers, "show Data", "select " + Transfers + "/Data Transfer", "view Property", "show Property");
+            string output = Run(WithTransfers, "show Data", "select " + Transfers + "/Data Transfer", "view Property", "show Property",
+                "view Data", "select " + Transfers + "/Data Transfer; " + Transfers + "/Data Transfer 2", "view Property", "show Property");
 
-            string properties = ShellSession.After(output, "show Property");
+            string properties = ShellSession.First(output, "show Property");
             Assert.Contains("Source | \n    Participant | Fluid <Fluid, Solid> (editable)\n    Region | wall <wall> (editable)\n    Variable | Force <Force> (editable)\n", properties);
             Assert.Contains("Target | \n    Participant | Solid <Solid> (editable)\n    Region | wall <wall> (editable)\n    Variable | Force <Force> (editable)\n", properties);
             Assert.Contains("      Data Transfers\n        Data Transfer\n        Data Transfer 2\n      Execution Control\n", ShellSession.After(output, "show Data"));
+            Assert.Contains("  Data Transfer 2 | \n    Source | \n      Participant | Solid <Fluid, Solid> (editable)\n", ShellSession.After(output, "show Property"));
         }
 
         [Fact]
         public void CreateDataTransferOnOneRegionMakesTheTransfersItCanTakePartIn()
         {
-            string output = Run(Coupled, "select " + FluidWall, "click Create Data Transfer", "show Data");
+            string output = Run(Coupled, "region Fluid inlet Face", "variable Fluid inlet Heat output Temperature", "select " + FluidWall, "click Create Data Transfer",
+                "select System Coupling/Setup/Participants (Beta)/Fluid/Regions/inlet", "click Create Data Transfer", "show Data");
 
             string tree = ShellSession.After(output, "show Data");
             Assert.Contains("        Data Transfer [AttentionRequired24x16] {Data Transfer has no source participant, source region, source variable, target variable.}\n", tree);
             Assert.Contains("        Data Transfer 2 [AttentionRequired24x16] {Data Transfer 2 has no source variable, target participant, target region, target variable.}\n", tree);
+            Assert.Contains("        Data Transfer 3 [AttentionRequired24x16] {Data Transfer 3 has no source variable, target participant, target region, target variable.}\n", tree);
         }
 
         [Fact]

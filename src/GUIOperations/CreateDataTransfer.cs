@@ -306,10 +306,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                 // Figure out if the node is Region or DataTransfer
                 if (selection.Items[0].NodeType == SCTreeNodeType.Region)
                 {
-                    // A region with output variables is offered as target, and one with input
+                    // A region with input variables is offered as target, and one with output
                     // variables as source; if it has both, two transfers are created, one per
                     // direction.
-                    if (GetVariables.InvokeAndWait(CurrentContext.AsQueryContext, selection.Items[0].DataReference, InputOutput.O).Count > 0)
+                    if (GetVariables.InvokeAndWait(CurrentContext.AsQueryContext, selection.Items[0].DataReference, InputOutput.I).Count > 0)
                     {
                         // The nulls are needed because the same array is reused for the second
                         // call below.
@@ -321,7 +321,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                         transferReferences[TARGETVARIABLE] = null;
                         CallCreateDataTransferCommand(context.CommandContext, container, transferReferences);
                     }
-                    if (GetVariables.InvokeAndWait(CurrentContext.AsQueryContext, selection.Items[0].DataReference, InputOutput.I).Count > 0)
+                    if (GetVariables.InvokeAndWait(CurrentContext.AsQueryContext, selection.Items[0].DataReference, InputOutput.O).Count > 0)
                     {
                         transferReferences[SOURCEPARTICIPANT] = selection.Items[0].Parent.DataReference;
                         transferReferences[SOURCEREGION] = selection.Items[0].DataReference;
