@@ -274,6 +274,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 Console.WriteLine("Melviren.MultiphysicsCoupling.GUI: Unload Started");
                 FrameworkEvents.Instance.EntityModified -= InstanceEntityModified;
                 FrameworkEvents.Instance.DesignPointChanged -= HandleDesignPointChangedEvent;
+                DesignPointEventSource.GetEventSource().Update -= HandleDesingPointUpdateEvent;
                 Console.WriteLine("Melviren.MultiphysicsCoupling.GUI: Unload Finished");
             }
             catch (Exception ex)
@@ -779,7 +780,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                         // coupling workpage. Each one is taken out of edit mode and then
                         // re-entered, so the tree, property table, chart and log are rebound to
                         // the possibly changed containers.
-                        if (aWorkspace.CurrentTab.AssociatedLayout == Addin.SystemCouplingWorkpage)
+                        if (aWorkspace.CurrentTab?.AssociatedLayout == Addin.SystemCouplingWorkpage)
                         {
                             // Editing ends before the workspace is rebuilt. StartEditing would
                             // otherwise add to listeners and context menu hooks that are still
@@ -819,7 +820,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 {
                     foreach (Workspace aWorkspace in UIManager.Instance.AllWorkspaces)
                     {
-                        if (aWorkspace.CurrentTab.AssociatedLayout == SystemCouplingWorkpage)
+                        if (aWorkspace.CurrentTab?.AssociatedLayout == SystemCouplingWorkpage)
                         {
                             // Remove log file.
                             UnHookTextLogFile(aWorkspace);

@@ -195,7 +195,6 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 {
                     foreach (DataReference entry in entityRefs)
                     {
-                        // A dead reference contributes the base label without a ", " separator.
                         if (!entry.IsAlive)
                         {
                             // it is possible that the entity has been deleted
@@ -203,7 +202,6 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                             // there is no event being triggered for the detail
                             // model to recompute
                             // skip this entry and wait for next refresh
-                            str += base.Label;
                             continue;
                         }
 

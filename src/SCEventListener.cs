@@ -163,9 +163,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
             }
             else if ("Data" == eventInformation.Topic)
             {
-                // EntityRenamed is not accepted here, so HandleDataModelEvent's EntityRenamed
-                // branch never runs through this filter.
-                if ("EntitiesDeleted" == eventInformation.Name  ||  "EntityModified" == eventInformation.Name  ||  "EntitiesCreated" == eventInformation.Name)
+                if ("EntitiesDeleted" == eventInformation.Name  ||  "EntityModified" == eventInformation.Name  ||  "EntitiesCreated" == eventInformation.Name  ||  "EntityRenamed" == eventInformation.Name)
                     return true;
             }
             else if (eventInformation.Topic == "SceneGraph"  &&  eventInformation.Name == "ModificationEvent")

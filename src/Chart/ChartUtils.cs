@@ -61,7 +61,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Chart
                             ChartVariableEntity cv =
                                 CurrentContext.AsQueryContext.Project.TryBind<ChartVariableEntity>(reference);
 
-                            chartReference = cv.ContainingChart;
+                            chartReference = cv?.ContainingChart;
                         }
                         break;
                 }

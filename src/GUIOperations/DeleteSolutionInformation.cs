@@ -33,9 +33,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                     }
                     Melmedex.Core.DataModel.ProjectSystem.Project project = context.QueryContext.Project;
                     Core.DataModel.DataObjects.SolutionInformationEntity entity = project.TryBind<Core.DataModel.DataObjects.SolutionInformationEntity>(info.DataReference);
-                    // Default entries and those with a live participant must stay; one such item
-                    // disqualifies the whole selection.
-                    if (entity.IsDefault || ((entity.Participant != null) && entity.Participant.IsAlive))
+                    // Entries that no longer bind, default entries and those with a live participant
+                    // must stay; one such item disqualifies the whole selection.
+                    if (entity == null || entity.IsDefault || ((entity.Participant != null) && entity.Participant.IsAlive))
                     {
                         flag = false;
                         break;

@@ -37,10 +37,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
 				"WB_SYSTEMCOUPLING_NO_UI",
 				EnvironmentVariableTarget.User);
 
-			// int.Parse throws FormatException for a non-numeric value; a value of 1 switches to
+			// A non-numeric value counts as not 1; a value of 1 switches to
 			// picking an input file instead of opening the editor.
 			if (!string.IsNullOrEmpty(wbNoUi) &&
-				int.Parse(wbNoUi, CultureInfo.InvariantCulture) == 1)
+				int.TryParse(wbNoUi, NumberStyles.Integer, CultureInfo.InvariantCulture, out int noUi) && noUi == 1)
 			{
 				string sinfFilePath;
 				var result = Melmedex.UI.Toolkit.FileDialog.ShowOpenDialog(

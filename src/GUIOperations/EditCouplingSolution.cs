@@ -29,9 +29,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
 				EnvironmentVariableTarget.User);
 
 			// This is the inverse of the setup check, so in no-UI mode the solution edit does
-			// nothing. A non-numeric value still makes int.Parse throw.
+			// nothing. A non-numeric value counts as not 1.
 			if (string.IsNullOrEmpty(wbNoUi) ||
-				int.Parse(wbNoUi, CultureInfo.InvariantCulture) != 1)
+				!int.TryParse(wbNoUi, NumberStyles.Integer, CultureInfo.InvariantCulture, out int noUi) || noUi != 1)
 			{
 				var solutionContainer = context.View.Workspace.GetView(
 					"ProjectSchematic", true).

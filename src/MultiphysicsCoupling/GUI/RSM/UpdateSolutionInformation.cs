@@ -29,21 +29,20 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.RSM
             var dpdirectories = (Dictionary<DataReference, string>)eventInformation.GetData("WorkingDirectories");
             bool updateInformation = false;
 
-            // Stops at the first solution container lacking its objects, model or default entry,
-            // so later containers are not updated in that call.
+            // A solution container lacking its objects, model or default entry is skipped.
             foreach (var systemContainerReference in context.Project.GetContainersByType("Melmedex.MultiphysicsCoupling.Core.Addin:Solution"))
             {
                 var dataObjectContainer = (DataObjectContainer)context.Project.GetContainerObject(systemContainerReference, SCConstants.MagicKey);
                 var informationModel = SolutionInformationModel.GetInstance(systemContainerReference);
                 if (dataObjectContainer == null || informationModel == null)
                 {
-                    return;
+                    continue;
                 }
                 SolutionInformationEntity scSolnInformationEntity = dataObjectContainer.GetDataObjectsByType<SolutionInformationEntity>()
                                                                 .FirstOrDefault(solutionInformationEntity => solutionInformationEntity.IsDefault);
                 if (scSolnInformationEntity == null)
                 {
-                    return;
+                    continue;
                 }
                 var filesHandler = ((CouplingSolutionComponent)CouplingComponentsFactory.Instance.GetComponent(systemContainerReference)).FilesHandler;
                 var sclLogFile = Path.Combine(context.Project.GetUniqueSystemDirectoryName(systemContainerReference), "SC",  filesHandler.ScratchSCLFileName);
