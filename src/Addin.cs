@@ -250,7 +250,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 FrameworkEvents.Instance.DesignPointChanged += HandleDesignPointChangedEvent;
 
                 // subscribe to the DP Update events.
-                DesignPointEventSource.GetEventSource().Update += HandleDesingPointUpdateEvent;
+                DesignPointEventSource.GetEventSource().Update += HandleDesignPointUpdateEvent;
 
                 Console.WriteLine("Melviren.MultiphysicsCoupling.GUI: Load Finished");
             }
@@ -274,7 +274,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                 Console.WriteLine("Melviren.MultiphysicsCoupling.GUI: Unload Started");
                 FrameworkEvents.Instance.EntityModified -= InstanceEntityModified;
                 FrameworkEvents.Instance.DesignPointChanged -= HandleDesignPointChangedEvent;
-                DesignPointEventSource.GetEventSource().Update -= HandleDesingPointUpdateEvent;
+                DesignPointEventSource.GetEventSource().Update -= HandleDesignPointUpdateEvent;
                 Console.WriteLine("Melviren.MultiphysicsCoupling.GUI: Unload Finished");
             }
             catch (Exception ex)
@@ -1206,7 +1206,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         /// </summary>
         /// <param name="sender">The sender of the event.</param>
         /// <param name="e">Update event arguments instance.</param>
-        private void HandleDesingPointUpdateEvent(object sender, UpdateEventArgs e)
+        private void HandleDesignPointUpdateEvent(object sender, UpdateEventArgs e)
         {
             if (!UIManager.IsRunningInteractively)
             {
@@ -1240,16 +1240,16 @@ namespace Melmedex.MultiphysicsCoupling.GUI
 
         private void InstanceEntityModified(object sender, FrameworkEventArgs e)
         {
-            var containerRef = e.EventInformation.GetData("Entity") as DataReference;
+            var entityRef = e.EventInformation.GetData("Entity") as DataReference;
 
-            if (containerRef == null)
+            if (entityRef == null)
             {
                 return;
             }
 
             // Only renames of "System" entities change tab titles. Other entity changes return
             // early.
-            if (containerRef.Type != "System")
+            if (entityRef.Type != "System")
             {
                 return;
             }
