@@ -240,13 +240,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                                         // Beta is checked before expert, and the first matching
                                         // message wins, so a transfer is never marked both ways.
                                         // Suppressed transfers are never marked.
-                                        if (message.ToUpperInvariant().Contains("BETA".ToUpperInvariant()) && !dataTransferEntity.IsSuppressed)
+                                        if (message.ToUpperInvariant().Contains("BETA") && !dataTransferEntity.IsSuppressed)
                                         {
                                             dataTransferDisplayText = Utils.MarkAsBeta(dataTransferDisplayText);
                                             break;
                                         }
 
-                                        if (message.ToUpperInvariant().Contains("EXPERT".ToUpperInvariant()) && !dataTransferEntity.IsSuppressed)
+                                        if (message.ToUpperInvariant().Contains("EXPERT") && !dataTransferEntity.IsSuppressed)
                                         {
                                             dataTransferDisplayText = Utils.MarkAsExpert(dataTransferDisplayText);
                                             break;
@@ -961,23 +961,23 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     break;
                 case ESelectionType.eDTSettingsUnderRelaxation:
                     dataTransferSettings = context.Project.TryBind<DataTransferSettingsEntity>(tag.Reference);
-                    RealSpec<double> dataTransferSetting = new RealSpec<double>();
+                    RealSpec<double> underRelaxationSpec = new RealSpec<double>();
 
                     // The invariant culture keeps the decimal point fixed, which matches the
                     // invariant parsing in SetDataTransferSettingsEntityCellData.
-                    TableCellInfo cellUnderRelaxation = new TableCellInfo(dataTransferSetting, dataTransferSettings.UnderRelaxationFactor.ToString(CultureInfo.InvariantCulture));
+                    TableCellInfo cellUnderRelaxation = new TableCellInfo(underRelaxationSpec, dataTransferSettings.UnderRelaxationFactor.ToString(CultureInfo.InvariantCulture));
                     cellUnderRelaxation.Tag = tag;
                     cells.Add(cellUnderRelaxation);
                     break;
                 case ESelectionType.eDTSettingsConvergenceTarget:
                     dataTransferSettings = context.Project.TryBind<DataTransferSettingsEntity>(tag.Reference);
-                    RealSpec<double> dataTransferSetting2 = new RealSpec<double>
+                    RealSpec<double> convergenceTargetSpec = new RealSpec<double>
                     {
                         // 0.01 is the default R-M-S Convergence target and should be displayed as a placeholder in UI
                         Default = 0.01,
                     };
 
-                    TableCellInfo cellConvergenceTarget = new TableCellInfo(dataTransferSetting2, dataTransferSettings.ConvergenceTarget.ToString(CultureInfo.InvariantCulture));
+                    TableCellInfo cellConvergenceTarget = new TableCellInfo(convergenceTargetSpec, dataTransferSettings.ConvergenceTarget.ToString(CultureInfo.InvariantCulture));
                     cellConvergenceTarget.Tag = tag;
                     cells.Add(cellConvergenceTarget);
                     break;
@@ -1151,13 +1151,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     break;
                 case ESelectionType.eAnalysisSettingsStartTime:
                     RealSpec<double> startTimeRealSpec = new RealSpec<double>();
-                    string startsString = string.Empty;
+                    string startTimeString = string.Empty;
                     if (analysisSettings.StartTime != null)
                     {
-                        startsString = analysisSettings.StartTime.Value.ToString(CultureInfo.InvariantCulture);
+                        startTimeString = analysisSettings.StartTime.Value.ToString(CultureInfo.InvariantCulture);
                     }
 
-                    TableCellInfo cellStartTime = new TableCellInfo(startTimeRealSpec, startsString)
+                    TableCellInfo cellStartTime = new TableCellInfo(startTimeRealSpec, startTimeString)
                     {
                         Tag = tag
                     };
@@ -1165,27 +1165,27 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     cells.Add(cellStartTime);
                     break;
                 case ESelectionType.eAnalysisSettingsDurationEndTime:
-                    RealSpec<double> durationTimeRealSpec = new RealSpec<double>();
+                    RealSpec<double> endTimeRealSpec = new RealSpec<double>();
                     string endTimeString = string.Empty;
                     if (analysisSettings.EndTime != null)
                     {
                         endTimeString = analysisSettings.EndTime.Value.ToString(CultureInfo.InvariantCulture);
                     }
 
-                    TableCellInfo cellDurationSteps = new TableCellInfo(durationTimeRealSpec, endTimeString)
+                    TableCellInfo cellEndTime = new TableCellInfo(endTimeRealSpec, endTimeString)
+                    {
+                        Tag = tag
+                    };
+
+                    cells.Add(cellEndTime);
+                    break;
+                case ESelectionType.eAnalysisSettingsDurationSteps:
+                    TableCellInfo cellDurationSteps = new TableCellInfo(new IntegerSpec<int>(), analysisSettings.NumberOfSteps.ToString(CultureInfo.InvariantCulture))
                     {
                         Tag = tag
                     };
 
                     cells.Add(cellDurationSteps);
-                    break;
-                case ESelectionType.eAnalysisSettingsDurationSteps:
-                    TableCellInfo cellDurationTime = new TableCellInfo(new IntegerSpec<int>(), analysisSettings.NumberOfSteps.ToString(CultureInfo.InvariantCulture))
-                    {
-                        Tag = tag
-                    };
-
-                    cells.Add(cellDurationTime);
                     break;
                 case ESelectionType.eAnalysisSettingsStepSize:
                     RealSpec<double> stepSizeRealSpec = new RealSpec<double>();
@@ -2259,21 +2259,21 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     break;
                 case ESelectionType.eDTSourceVariable:
                     propertyValues.Clear();
-                    var sourceVar2 = GetVariable.InvokeAndWait(CurrentContext.AsQueryContext, entity.SourceRegion, value);
-                    if (entity.SourceVariable == null || !sourceVar2.Equals(entity.SourceVariable))
+                    var sourceVariable = GetVariable.InvokeAndWait(CurrentContext.AsQueryContext, entity.SourceRegion, value);
+                    if (entity.SourceVariable == null || !sourceVariable.Equals(entity.SourceVariable))
                     {
-                        propertyValues.Add("SourceVariable", sourceVar2);
+                        propertyValues.Add("SourceVariable", sourceVariable);
                         SetEntityPropertiesCommand.InvokeAndWait(CurrentContext.AsCommandContext, tag.Reference, propertyValues);
                     }
 
                     break;
                 case ESelectionType.eDTTargetVariable:
-                    var targetVar2 = GetVariable.InvokeAndWait(CurrentContext.AsQueryContext, entity.TargetRegion, value);
-                    if (entity.TargetVariable == null || !targetVar2.Equals(entity.TargetVariable))
+                    var targetVariable = GetVariable.InvokeAndWait(CurrentContext.AsQueryContext, entity.TargetRegion, value);
+                    if (entity.TargetVariable == null || !targetVariable.Equals(entity.TargetVariable))
                     {
                         // This is written as a single property because nothing depends on the
                         // target variable here.
-                        SetEntityPropertyCommand.InvokeAndWait(CurrentContext.AsCommandContext, tag.Reference, "TargetVariable", targetVar2);
+                        SetEntityPropertyCommand.InvokeAndWait(CurrentContext.AsCommandContext, tag.Reference, "TargetVariable", targetVariable);
                     }
 
                     break;
