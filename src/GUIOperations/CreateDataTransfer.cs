@@ -196,11 +196,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                                 List<DataReference> participantReferences = new List<DataReference>();
                                 foreach(SCTagInfo item in selection)
                                 {
-                                    DataReference item_pRef = item.Parent.DataReference;
+                                    DataReference parentReference = item.Parent.DataReference;
                                     bool isUnique = true;
                                     foreach(DataReference itemRef in participantReferences)
                                     {
-                                        if (itemRef.Equals(item_pRef))
+                                        if (itemRef.Equals(parentReference))
                                         {
                                             isUnique = false; break;
                                         }
@@ -347,11 +347,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                 List<DataReference> participants = new List<DataReference>();
                 foreach (SCTagInfo item in selection)
                 {
-                    DataReference item_pRef = item.Parent.DataReference;
+                    DataReference parentReference = item.Parent.DataReference;
                     bool isUnique = true;
                     foreach (DataReference itemRef in participants)
                     {
-                        if (itemRef.Equals(item_pRef))
+                        if (itemRef.Equals(parentReference))
                         {
                             isUnique = false; break;
                         }
@@ -497,9 +497,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             }
             // Validation runs only after every transfer exists, so rules do not see a half-built
             // set.
-            foreach (DataReference DT in createdDTs)
+            foreach (DataReference dataTransfer in createdDTs)
             {
-                SCRulesManager.GetInstance().Validate(DT);
+                SCRulesManager.GetInstance().Validate(dataTransfer);
             }
             return transferCount;
         }
@@ -535,29 +535,29 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         /// </summary>
         private static string BuildUniqueName(IExecutionContext context, DataContainerReference container, string prefix, bool displayName = false)
         {            
-            ReadOnlyCollection<DataTransferEntity> visEntityCollection = (context.Project.GetContainerObject(container, SCConstants.MagicKey) as DataObjectContainer).GetDataObjectsByType<DataTransferEntity>();
-            List<string> visEntityList = new List<string>();
-            foreach (DataTransferEntity entity in visEntityCollection)
+            ReadOnlyCollection<DataTransferEntity> transfers = (context.Project.GetContainerObject(container, SCConstants.MagicKey) as DataObjectContainer).GetDataObjectsByType<DataTransferEntity>();
+            List<string> transferNames = new List<string>();
+            foreach (DataTransferEntity entity in transfers)
             {
                 if(displayName)
                 {
-                    visEntityList.Add(entity.DisplayText);
+                    transferNames.Add(entity.DisplayText);
                 } else
                 {
-                    visEntityList.Add(entity.Name);
+                    transferNames.Add(entity.Name);
                 }
                 
             }            
-            if (visEntityList.IndexOf(prefix) != -1)
+            if (transferNames.IndexOf(prefix) != -1)
             {
                 // The prefix is put into the regex unescaped, and the pattern is not anchored, so
                 // any name containing the prefix followed by digits counts.
                 Regex nameCheckRegex = new Regex(prefix + @"\s*(?<index>\d+)\s*");                
                 
                 List<int> indexes = new List<int>();
-                foreach (string visEntityName in visEntityList)
+                foreach (string transferName in transferNames)
                 {
-                    Match match = nameCheckRegex.Match(visEntityName);
+                    Match match = nameCheckRegex.Match(transferName);
                     if (match.Success)
                     {
                         indexes.Add(int.Parse(match.Groups["index"].Value, CultureInfo.InvariantCulture));
@@ -627,9 +627,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             path = SystemIO.Path.Combine(path, "..");
             // Resolve the full path of the resulting directory
             path = SystemIO.Path.GetFullPath(path + SystemIO.Path.DirectorySeparatorChar);
-            string filterFiles;
+            string fileName;
             // Show open dialog box
-            if (FileDialog.ShowOpenDialog(initialFileOrDirectory: path, fileName: out filterFiles) == DialogResult.OK)
+            if (FileDialog.ShowOpenDialog(initialFileOrDirectory: path, fileName: out fileName) == DialogResult.OK)
             {
                 string uniqueName;
                 using (context.CommandContext.ContainerReadLock(container))
@@ -638,7 +638,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
                     // it.
                     uniqueName = SolutionInformationEntity.BuildUniqueDisplayName(context.CommandContext, container, Message.Format("Solution Information"));
                 }
-                var solutionFileRef = Melmedex.MultiphysicsCoupling.Core.Commands.CreateSolutionInformation.InvokeAndWait(context.CommandContext, container, uniqueName, filterFiles);
+                var solutionFileRef = Melmedex.MultiphysicsCoupling.Core.Commands.CreateSolutionInformation.InvokeAndWait(context.CommandContext, container, uniqueName, fileName);
                 // Update the solution information model with the new entity
                 SolutionInformationModel.GetInstance(container).SolutionInformation = context.CommandContext.Project.TryBind<SolutionInformationEntity>(solutionFileRef);                
             }
