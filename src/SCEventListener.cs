@@ -77,7 +77,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
             }
             else if (eventInformation.Topic == "SceneGraph"  &&  eventInformation.Name == "ModificationEvent")
             {
-                HandlerSceneGraphModificationEvent(eventInformation);
+                HandleSceneGraphModificationEvent(eventInformation);
             }
             else if (eventInformation.Topic == "ClearGeneratedData"  &&  eventInformation.Name == "ClearGeneratedDataForSolution"  &&  eventInformation.Source == "EventSourceMultiphysicsCoupling")
             {
@@ -89,15 +89,15 @@ namespace Melmedex.MultiphysicsCoupling.GUI
                     SCTreeModel scTreeModel = scTreeTableAdapter.TreeModel as SCTreeModel;
                     if (scTreeModel != null)
                     {
-                        DataContainerReference    setupContainerReference = scTreeModel.ContainerReference;
+                        DataContainerReference    solutionContainerReference = scTreeModel.ContainerReference;
                         // A tree opened on a Setup container is compared by its paired Solution
                         // container, because generated data is cleared for the solution.
                         if (scTreeModel.ContainerReference.Type == "Melmedex.MultiphysicsCoupling.Core.Addin:Setup")
                         {
-                            setupContainerReference = CommandUtilities.GetOtherCouplingContainer(scTreeModel.ContainerReference, "Solution");
+                            solutionContainerReference = CommandUtilities.GetOtherCouplingContainer(scTreeModel.ContainerReference, "Solution");
                         }
 
-                        if (setupContainerReference == clearedContainerReference)
+                        if (solutionContainerReference == clearedContainerReference)
                         {
                             //  The event that sent this notification is an event that all views and models subscribe to.  For that reason, the
                             //  model we obtain above from an arbitrary adapter is not special except for being a model SCTreeModel, which is
@@ -470,10 +470,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI
             DataContainerReference    containerReference = ListOperations.First<DataReference>(scDetailModel.EntityReferences).Container;
             using (CurrentContext.AsQueryContext.ContainerReadLock(containerReference))
             {
-                ParticipantConnectionsDataObject syncData = ListOperations.First<ParticipantConnectionsDataObject>(((DataObjectContainer)CurrentContext.AsQueryContext.Project.GetContainerObject(containerReference, SCConstants.MagicKey)).GetDataObjectsByType<ParticipantConnectionsDataObject>());
+                ParticipantConnectionsDataObject participantConnections = ListOperations.First<ParticipantConnectionsDataObject>(((DataObjectContainer)CurrentContext.AsQueryContext.Project.GetContainerObject(containerReference, SCConstants.MagicKey)).GetDataObjectsByType<ParticipantConnectionsDataObject>());
 
-                if (syncData != null)
-                    highlightLinkedNodes = syncData.HighlightLinkedNodes;
+                if (participantConnections != null)
+                    highlightLinkedNodes = participantConnections.HighlightLinkedNodes;
             }
 
             return highlightLinkedNodes;
@@ -490,7 +490,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         /// Copies range changes made in the chart's scene graph axis back onto the matching
         /// AxisContinuousEntity, so the data model follows the chart.
         /// </summary>
-        private void HandlerSceneGraphModificationEvent(IEvent eventInformation)
+        private void HandleSceneGraphModificationEvent(IEvent eventInformation)
         {
             ModificationEvent       sgEvent = eventInformation as ModificationEvent;
             if (sgEvent != null  &&  sgEvent.Node is AxisContinuous)

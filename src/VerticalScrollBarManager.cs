@@ -102,19 +102,19 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         /// <returns>Returns an integer with selection value</returns>
         public int GetSelectionStart(SolutionInformationModel solInfo, int defaultValue)
         {
-            int scrollValue;
+            int selectionStart;
             if (solInfo != null && solInfo.SolutionInformation != null &&
                 solInfo.SolutionInformation.FilePath != null && this.selectionPositions.ContainsKey(solInfo.SolutionInformation.FilePath))
             {
-                scrollValue = this.selectionPositions[solInfo.SolutionInformation.FilePath];
+                selectionStart = this.selectionPositions[solInfo.SolutionInformation.FilePath];
             }
             else
             {
                 // The fallback is usually the current text length, which places an unsaved caret
                 // at the end.
-                scrollValue = defaultValue;
+                selectionStart = defaultValue;
             }
-            return scrollValue;
+            return selectionStart;
         }
 
         /// <summary>
@@ -145,19 +145,19 @@ namespace Melmedex.MultiphysicsCoupling.GUI
         /// <returns>Returns an integer with the selection length</returns>
         public int GetSelectionLength(SolutionInformationModel solInfo, int defaultValue)
         {
-            int scrollValue;
+            int selectionLength;
             if (solInfo != null && solInfo.SolutionInformation != null &&
                 solInfo.SolutionInformation.FilePath != null && this.selectionLengths.ContainsKey(solInfo.SolutionInformation.FilePath))
             {
-                scrollValue = this.selectionLengths[solInfo.SolutionInformation.FilePath];
+                selectionLength = this.selectionLengths[solInfo.SolutionInformation.FilePath];
             }
             else
             {
                 // A missing length falls back to the caller's value, which is always 0 here,
                 // meaning an empty selection.
-                scrollValue = defaultValue;
+                selectionLength = defaultValue;
             }
-            return scrollValue;
+            return selectionLength;
         }
 
         /// <summary>
