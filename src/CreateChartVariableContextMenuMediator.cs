@@ -295,7 +295,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
 
 			if (entity.Variables != null)
 			{
-				List<string> removeVariableCommand = new List<string>();
+				List<string> removeVariableRoot = new List<string>();
 
 				UIManager.Instance.ContextMenuManager.AddDynamicEntity(
 					MenuEntityType.MenuWithItemUpdateAction,
@@ -304,9 +304,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI
 					null,
 					Addin.Images,
 					1.2f,
-					removeVariableCommand,
+					removeVariableRoot,
 					null, true, false);
-				removeVariableCommand.Add(Melmedex.Core.Locale.Message.Format("Remove Variable"));
+				removeVariableRoot.Add(Melmedex.Core.Locale.Message.Format("Remove Variable"));
 
 				float priority = 1.1f;
 				foreach (DataReference chartVariable in entity.Variables)
@@ -321,7 +321,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI
 						null,
 						Addin.Images,
 						priority,
-						removeVariableCommand,
+						removeVariableRoot,
 						operation, false, false);
 					// Each item gets a slightly higher priority so the items keep the order of
 					// entity.Variables; with 0.0001 steps, 1000 items add 0.1.

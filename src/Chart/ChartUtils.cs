@@ -152,7 +152,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Chart
             if (null != chartView)
             {
                 // Resets the tab to the default label, since no chart is attached after clearing.
-                chartView.TabText = Locale.SceneViewTabTextBase() + Locale.SceneViewTabTextDefault(); ;
+                chartView.TabText = Locale.SceneViewTabTextBase() + Locale.SceneViewTabTextDefault();
                 chartView.Dirty = true;
             }
 

@@ -40,9 +40,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
         {
             get
             {
-                var ret = new List<string>();
-
-                return ret;
+                return new List<string>();
             }
         }
 
@@ -67,7 +65,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
             if (container == null || !container.IsAlive)
                 yield break;
 
-            var containerType = ((IExecutionContext)CurrentContext.AsQueryContext).Project.GetContainerType(container);
+            var containerType = CurrentContext.AsQueryContext.Project.GetContainerType(container);
             if (containerType != "Melmedex.MultiphysicsCoupling.Core.Addin:Setup" &&
                 containerType != "Melmedex.MultiphysicsCoupling.Core.Addin:Solution")
                 yield break;
@@ -101,10 +99,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         string toolTip = null;
                         string icon = string.Empty;
                         var iconTip = "setup_mpc24x16";
-                        var entityList = new List<string>();
-                        // entityList collects the setup validation messages that make up the
+                        var messages = new List<string>();
+                        // messages collects the setup validation messages that make up the
                         // tooltip when the state is AttentionRequired.
-                        SCRulesManager.CheckSCSetupEntitiesStates(container, entityList, new List<string>());
+                        SCRulesManager.CheckSCSetupEntitiesStates(container, messages, new List<string>());
 
                         var state = MultiphysicsCouplingAddin.GetComponentState(container);
                         if (state == State.AttentionRequired)
@@ -114,7 +112,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                             // Each message is followed by '\n' and the last one is trimmed off
                             // afterwards. For example, messages "a" and "b" give "a\nb\n", then
                             // "a\nb". An empty list leaves an empty string rather than null.
-                            foreach (string message in entityList)
+                            foreach (string message in messages)
                                 toolTip += message + '\n';
                             if (toolTip.Contains("\n"))
                                 toolTip = toolTip.Remove(toolTip.LastIndexOf('\n'));
@@ -167,7 +165,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         var iconTip = "analysis24x16";
                         string description = null;
 
-                        var entityList = new List<string>();
+                        var messages = new List<string>();
 
                         var state = State.UpToDate;
 
@@ -176,7 +174,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         // differ from the setup container.
                         using (CurrentContext.AsQueryContext.ContainerReadLock(dataRef.Container))
                         {
-                            settings = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<AnalysisSettingsEntity>(dataRef);
+                            settings = CurrentContext.AsQueryContext.Project.TryBind<AnalysisSettingsEntity>(dataRef);
 
                             // The settings' own ObjectState drives the node state. The default
                             // UpToDate is always overwritten here.
@@ -218,16 +216,16 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         iconTip = "folder24x16";
                         description = null;
 
-                        entityList = new List<string>();
+                        messages = new List<string>();
 
                         // The Data Transfers folder state comes from rule validation across all
                         // transfers, not from any single entity.
-                        state = SCRulesManager.GetInstance().ValidateDataTransfers(container, entityList, new List<string>());
+                        state = SCRulesManager.GetInstance().ValidateDataTransfers(container, messages, new List<string>());
                         if (state == State.AttentionRequired)
                         {
                             icon = "AttentionRequired24x16";
                             description = string.Empty;
-                            foreach (string message in entityList)
+                            foreach (string message in messages)
                                 description += message + '\n';
                             if (description.Contains("\n"))
                                 description = description.Remove(description.LastIndexOf('\n'));
@@ -248,7 +246,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         // the intermediate restart output settings.
                         using (CurrentContext.AsQueryContext.ContainerReadLock(container))
                         {
-                            var intermediateFilesOutputSettings = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<IntermediateResultFilesOutputControls>(dataRef);
+                            var intermediateFilesOutputSettings = CurrentContext.AsQueryContext.Project.TryBind<IntermediateResultFilesOutputControls>(dataRef);
                             state = intermediateFilesOutputSettings.ObjectState;
 
                             if (state == State.AttentionRequired)
@@ -281,10 +279,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         var dataRef = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, container, "CouplingPartcipantConnectionsDataObject").TryFirst();
                         if (dataRef != null)
                         {
-                            var participantsConnectionContainer = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<ParticipantConnectionsDataObject>(dataRef);
-                            if (participantsConnectionContainer != null)
+                            var participantConnections = CurrentContext.AsQueryContext.Project.TryBind<ParticipantConnectionsDataObject>(dataRef);
+                            if (participantConnections != null)
                             {
-                                DataReferenceSet participantReferences = participantsConnectionContainer.GetParticipants();
+                                DataReferenceSet participantReferences = participantConnections.GetParticipants();
                                 // Participants are listed in the order that GetParticipants
                                 // returns them. Each one gets an icon chosen from its reference.
                                 foreach (var participantDataRef in participantReferences)
@@ -320,17 +318,17 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                     {
                         #region Regions data sorting
 
-                        List<DataReference> unsortedDataRefs = new List<DataReference>(
+                        List<DataReference> regionDataRefs = new List<DataReference>(
                             QueryHelper.GetDataObjectFromReference<SystemCouplingParticipant>(CurrentContext.AsQueryContext, tagInfo.DataReference).RegionReferences);
 
                         // Regions are copied into a list and sorted by display name before
                         // display. The order of the participant's own reference list is not used.
-                        unsortedDataRefs.Sort(GUIUtils.CompareDataReferencesByDisplayName);
+                        regionDataRefs.Sort(GUIUtils.CompareDataReferencesByDisplayName);
 
                         #endregion
                         using (CurrentContext.AsQueryContext.ContainerReadLock(tagInfo.DataReference.Container))
                         {
-                            foreach (var regionDataRef in unsortedDataRefs)
+                            foreach (var regionDataRef in regionDataRefs)
                             {
                                 var scRegion = QueryHelper.GetDataObjectFromReference<SystemCouplingRegion>(CurrentContext.AsQueryContext, regionDataRef);
                                 // Regions whose topology fails CouplingUtilities.IsValidTopology
@@ -346,13 +344,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                     {
                         #region DataTransferList
 
-                        var dataTransferParentDataRefSet = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, container, "DataTransfer");
+                        var dataTransferRefs = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, container, "DataTransfer");
 
                         using (CurrentContext.AsQueryContext.ContainerReadLock(ContainerReference))
                         {
-                            foreach (var dataTransferRef in dataTransferParentDataRefSet)
+                            foreach (var dataTransferRef in dataTransferRefs)
                             {
-                                DataTransferEntity dataTransferEntity = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<DataTransferEntity>(dataTransferRef);
+                                DataTransferEntity dataTransferEntity = CurrentContext.AsQueryContext.Project.TryBind<DataTransferEntity>(dataTransferRef);
 
                                 State state = dataTransferEntity.ObjectState;
 
@@ -393,11 +391,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                                         // Message keys are compared upper-cased, so "beta" and
                                         // "Beta" both mark the name. Names of suppressed transfers
                                         // are left unmarked.
-                                        if (message.ToUpperInvariant().Contains("BETA".ToUpperInvariant()) && !dataTransferEntity.IsSuppressed)
+                                        if (message.ToUpperInvariant().Contains("BETA") && !dataTransferEntity.IsSuppressed)
                                         {
                                             displayName = GUIUtils.MarkAsBeta(displayName);
                                         }
-                                        if (message.ToUpperInvariant().Contains("EXPERT".ToUpperInvariant()) && !dataTransferEntity.IsSuppressed)
+                                        if (message.ToUpperInvariant().Contains("EXPERT") && !dataTransferEntity.IsSuppressed)
                                         {
                                             displayName = GUIUtils.MarkAsExpert(displayName);
                                         }
@@ -426,14 +424,14 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         var auxDataRef = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, container, "CouplingPartcipantConnectionsDataObject").TryFirst();
                         if (auxDataRef != null)
                         {
-                            var participantsConnectionContainer = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<ParticipantConnectionsDataObject>(auxDataRef);
+                            var participantConnections = CurrentContext.AsQueryContext.Project.TryBind<ParticipantConnectionsDataObject>(auxDataRef);
 
-                            if (participantsConnectionContainer != null)
+                            if (participantConnections != null)
                             {
-                                foreach (var participantRef in participantsConnectionContainer.GetParticipants())
+                                foreach (var participantRef in participantConnections.GetParticipants())
                                 {
-                                    var particpant = QueryHelper.GetDataObjectFromReference<SystemCouplingParticipant>(CurrentContext.AsQueryContext, participantRef);
-                                    if (particpant is SystemCouplingCoSimulationParticipant)
+                                    var participant = QueryHelper.GetDataObjectFromReference<SystemCouplingParticipant>(CurrentContext.AsQueryContext, participantRef);
+                                    if (participant is SystemCouplingCoSimulationParticipant)
                                     {
                                         ++numberofCosimParticipants;
                                         // Counting stops at two, because only "more than one
@@ -448,11 +446,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
 
 
                         var executionSettingsDataref = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, container, "ExecutionControlSettings").TryFirst();
-                        var engine = DataModelHelper.GetProperty<int>(CurrentContext.AsQueryContext, executionSettingsDataref, "EngineVersion");
+                        var engineVersion = DataModelHelper.GetProperty<int>(CurrentContext.AsQueryContext, executionSettingsDataref, "EngineVersion");
                         // Participant Sequence is offered only when there are at least two
                         // co-simulation participants and EngineVersion is 1. Otherwise it is
                         // hidden.
-                        if (numberofCosimParticipants > 1 && engine == 1)
+                        if (numberofCosimParticipants > 1 && engineVersion == 1)
                         {
 
                             #region Participant Sequence
@@ -479,7 +477,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         // Execution Control case above, which locks the setup container.
                         using (CurrentContext.AsQueryContext.ContainerReadLock(auxDataRef.Container))
                         {
-                            var intermediateFilesOutputSettings = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<IntermediateResultFilesOutputControls>(auxDataRef);
+                            var intermediateFilesOutputSettings = CurrentContext.AsQueryContext.Project.TryBind<IntermediateResultFilesOutputControls>(auxDataRef);
                             state = intermediateFilesOutputSettings.ObjectState;
 
                             if (state == State.AttentionRequired)
@@ -532,13 +530,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
                         // the lookup and the lock use that container.
                         var solutionContainerRef = CommandUtilities.GetOtherCouplingContainer(container, "Solution");
 
-                        var solutionInformationDataRef = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, solutionContainerRef, "SolutionInformation");
+                        var solutionInformationDataRefs = StaticHelpers.ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, solutionContainerRef, "SolutionInformation");
 
                         using (CurrentContext.AsQueryContext.ContainerReadLock(solutionContainerRef))
                         {
-                            foreach (var dataRef in solutionInformationDataRef)
+                            foreach (var dataRef in solutionInformationDataRefs)
                             {
-                                var solutionEntity = ((IExecutionContext)CurrentContext.AsQueryContext).Project.TryBind<SolutionInformationEntity>(dataRef);
+                                var solutionEntity = CurrentContext.AsQueryContext.Project.TryBind<SolutionInformationEntity>(dataRef);
                                 var node = SCTreeModelUtils.AddNode(tagInfo, SCTreeNodeType.SolutionInformation, dataRef, solutionEntity.DisplayText, "filemonitor", false);
                                 // These nodes remain editable while the application is busy, so
                                 // they can still be used during a running solve.
@@ -628,7 +626,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
             base.AdjustUIState(view, forModelHook);
             // When the open project changes, every chart node is collapsed, so expand states from
             // the previous project are not carried over.
-            if (((IExecutionContext)CurrentContext.AsQueryContext).Project.FileManager.ProjectName != chartModelExtension.LastProject)
+            if (CurrentContext.AsQueryContext.Project.FileManager.ProjectName != chartModelExtension.LastProject)
             {
                 foreach (var chartRef in chartModelExtension.ChartNodes)
                 {
@@ -637,7 +635,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
             }
             // The project name is recorded on every call, so the collapse above happens once per
             // project switch.
-            chartModelExtension.LastProject = ((IExecutionContext)CurrentContext.AsQueryContext).Project.FileManager.ProjectName;
+            chartModelExtension.LastProject = CurrentContext.AsQueryContext.Project.FileManager.ProjectName;
 
         }
 

@@ -62,7 +62,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.Models
         {
             // Only the four node types listed below get their display text renamed here; every
             // other node, and a cell without an SCTagInfo tag, goes to the base adapter unchanged.
-            SCTagInfo tag = ((TableCellInfo)node).Tag as SCTagInfo;
+            SCTagInfo tag = node.Tag as SCTagInfo;
 
             if (tag == null || (tag.NodeType != SCTreeNodeType.DataTransfer && 
                                 tag.NodeType != SCTreeNodeType.ChartMonitor && 

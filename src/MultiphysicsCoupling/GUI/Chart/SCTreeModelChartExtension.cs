@@ -46,7 +46,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
         /// </summary>
         public IEnumerable<TreeNodeInfo> GetChildren(TreeNodeInfo parent)
         {
-            SCTagInfo tagInfo = ((TableCellInfo)parent).Tag as SCTagInfo;
+            SCTagInfo tagInfo = parent.Tag as SCTagInfo;
 
             // Nodes without an SCTagInfo tag have no children here.
             if (tagInfo == null)
