@@ -353,9 +353,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                         {
                             int i = 0;
                             var availableXAxesStrings = new string[availableXAxes.Length];
-                            foreach (var obj in availableXAxes)
+                            foreach (var axisOption in availableXAxes)
                             {
-                                availableXAxesStrings[i++] = obj;
+                                availableXAxesStrings[i++] = axisOption;
                             }
 
                             string selectedXAxis = convergenceChartEntity.GetXAxisQuantityName();
@@ -385,9 +385,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                         {
                             int i = 0;
                             var availableXAxesStrings = new string[availableXAxes.Length];
-                            foreach (var obj in availableXAxes)
+                            foreach (var axisOption in availableXAxes)
                             {
-                                availableXAxesStrings[i++] = obj;
+                                availableXAxesStrings[i++] = axisOption;
                             }
 
                             string selectedXAxis = convergenceChartEntity.GetXAxisQuantityName();
@@ -411,7 +411,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                     {
                         ConvergenceChartEntity convergenceChartEntity = context.Project.TryBind<ConvergenceChartEntity>(tag.Reference);
                         AxisContinuousEntity convergenceChartYAxisEntity = context.Project.TryBind<AxisContinuousEntity>(convergenceChartEntity.AxisY);
-                        List<string> scaleOptionNames = scaleOptions.Select(logOption => logOption.Value).ToList();
+                        List<string> scaleOptionNames = scaleOptions.Select(scaleOption => scaleOption.Value).ToList();
 
                         var cell = new TableCellInfo(
                                SCDetailModelUtils.CreateBasicOptionSpec(scaleOptionNames.ToArray(), scaleOptionNames.ToArray()),
@@ -506,7 +506,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                     {
                         ConvergenceChartEntity convergenceChartEntity = context.Project.TryBind<ConvergenceChartEntity>(tag.Reference);
                         AxisContinuousEntity convergenceChartXAxisEntity = context.Project.TryBind<AxisContinuousEntity>(convergenceChartEntity.AxisX);
-                        List<string> scaleOptionNames = scaleOptions.Select(logOption => logOption.Value).ToList();
+                        List<string> scaleOptionNames = scaleOptions.Select(scaleOption => scaleOption.Value).ToList();
                         var cell = new TableCellInfo(
                                SCDetailModelUtils.CreateBasicOptionSpec(scaleOptionNames.ToArray(), scaleOptionNames.ToArray()),
                                scaleOptions[convergenceChartXAxisEntity.Scale],
@@ -589,9 +589,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                         {
                             int i = 0;
                             var availableVariablesStrings = new string[availableVariables.Length];
-                            foreach (var obj in availableVariables)
+                            foreach (var variableName in availableVariables)
                             {
-                                availableVariablesStrings[i++] = obj;
+                                availableVariablesStrings[i++] = variableName;
                             }
 
                             string selectedVariable = variableEntity.DisplayText;
@@ -630,9 +630,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                     {
                         int i = 0;
                         var availableRefinementLevelStrings = new string[availableRefinementLevels.Length];
-                        foreach (var obj in availableRefinementLevels)
+                        foreach (var level in availableRefinementLevels)
                         {
-                            availableRefinementLevelStrings[i++] = obj;
+                            availableRefinementLevelStrings[i++] = level;
                         }
 
                         var cell = new TableCellInfo(

@@ -60,15 +60,15 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Chart
                 case SCTreeNodeType.ChartMonitors:
                     // Charts live in the "Solution" coupling container, not in the container this
                     // extension was given.
-                    DataContainerReference systemCoupling =
+                    DataContainerReference solutionContainer =
                         CommandUtilities.GetOtherCouplingContainer(ContainerReference, "Solution");
 
                     IEnumerable<DataReference> references =
-                        ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, systemCoupling, "ConvergenceChart");
+                        ProjectSchematicHelper.GetDataReferencesByType(CurrentContext.AsQueryContext, solutionContainer, "ConvergenceChart");
                     
                     // The lock is taken after the references are fetched, so binding each chart
                     // happens under the lock but the lookup itself does not.
-                    using (CurrentContext.AsQueryContext.ContainerReadLock(systemCoupling))
+                    using (CurrentContext.AsQueryContext.ContainerReadLock(solutionContainer))
                     {
                         // Reset before yielding, so a partially enumerated sequence leaves
                         // ChartNodes holding only the nodes already returned.

@@ -29,10 +29,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.MultiphysicsCoupling.GUI.Models
         /// <summary>
         /// Labels and options are used as given, so the two arrays must line up index by index.
         /// </summary>
-        internal static OptionSpec CreateBasicOptionSpec(String[] optionsLables, String[] options)
+        internal static OptionSpec CreateBasicOptionSpec(String[] optionLabels, String[] options)
         {
-            var opts = new OptionSpec { IsMultiSelect = false, Access = default(SpecAccess) };
-            opts.OptionLabels = optionsLables;
+            var opts = new OptionSpec { IsMultiSelect = false, Access = SpecAccess.ReadWrite };
+            opts.OptionLabels = optionLabels;
             opts.Options = options;
             return opts;
         }
