@@ -54,14 +54,14 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
 
             if (view != null)
             {   
-                var properties = view.GetSingleUISelection<global::Melmedex.MultiphysicsCoupling.GUI.SCTagInfo>();
-                if (properties != null )
+                var selectedTag = view.GetSingleUISelection<SCTagInfo>();
+                if (selectedTag != null )
                 {
-                    if(properties.DataReference != null)
+                    if(selectedTag.DataReference != null)
                     {
                         // Nothing happens when nothing is selected, the selection is not an
                         // SCTagInfo, or it has no data reference.
-                        AddProperty.InvokeAndWait(context.CommandContext, properties.DataReference, parameter);
+                        AddProperty.InvokeAndWait(context.CommandContext, selectedTag.DataReference, parameter);
                     }
                 }
            }

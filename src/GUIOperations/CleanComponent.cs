@@ -39,8 +39,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
 
             // Only Yes clears data. Any other result, including closing the dialog, goes to the
             // else branch.
-            DialogResult resultOfDialog = dialog.ShowDialog(context.Workspace.FrameWindow.Window);
-            if (resultOfDialog == DialogResult.Yes)
+            if (dialog.ShowDialog(context.Workspace.FrameWindow.Window) == DialogResult.Yes)
             {
                 var model = SCTreeModel.GetSCTreeModel(context.Workspace);
                 // Only the first component is used to find the system, so the container must hold

@@ -60,7 +60,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             {
                 // Unlike AddPropertyGUIOperation, selectedTag and its DataReference are used
                 // without null checks, so a missing selection throws.
-                var selectedTag = view.GetSingleUISelection<global::Melmedex.MultiphysicsCoupling.GUI.SCTagInfo>();
+                var selectedTag = view.GetSingleUISelection<SCTagInfo>();
 
                 string newVariableDisplayName;
                 string newVariableName;

@@ -23,27 +23,26 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             UISelection<SCTagInfo> selection = context.View.GetSelection<SCTagInfo>();
             if ((selection != null) && (selection.Items != null))
             {
-                bool flag = true;
+                bool canDelete = true;
                 foreach (SCTagInfo info in selection.Items)
                 {
                     if ((info.DataReference == null) || (info.DataReference.Type != "SolutionInformation"))
                     {
-                        flag = false;
+                        canDelete = false;
                         break;
                     }
-                    Melmedex.Core.DataModel.ProjectSystem.Project project = context.QueryContext.Project;
-                    Core.DataModel.DataObjects.SolutionInformationEntity entity = project.TryBind<Core.DataModel.DataObjects.SolutionInformationEntity>(info.DataReference);
+                    Core.DataModel.DataObjects.SolutionInformationEntity entity = context.QueryContext.Project.TryBind<Core.DataModel.DataObjects.SolutionInformationEntity>(info.DataReference);
                     // Entries that no longer bind, default entries and those with a live participant
                     // must stay; one such item disqualifies the whole selection.
                     if (entity == null || entity.IsDefault || ((entity.Participant != null) && entity.Participant.IsAlive))
                     {
-                        flag = false;
+                        canDelete = false;
                         break;
                     }
                 }
-                // An empty selection leaves the loop with flag still true, so the count check is
+                // An empty selection leaves the loop with canDelete still true, so the count check is
                 // what keeps it hidden.
-                context.Visible = context.Enabled = flag && (selection.Items.Count != 0);
+                context.Visible = context.Enabled = canDelete && (selection.Items.Count != 0);
             }
         }
 

@@ -19,19 +19,19 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             UISelection<SCTagInfo> selection = context.View.GetSelection<SCTagInfo>();
             if ((selection != null) && (selection.Items != null))
             {
-                bool flag = true;
+                bool allDataTransfers = true;
                 foreach (SCTagInfo info in selection.Items)
                 {
                     // One item of another type, or without a data reference, disqualifies the
                     // whole selection.
                     if ((info.DataReference == null) || (info.DataReference.Type != "DataTransfer"))
                     {
-                        flag = false;
+                        allDataTransfers = false;
                         break;
                     }
                 }
                 // An empty selection passes the loop, so the count check keeps the entry hidden.
-                context.Visible = context.Enabled = flag && (selection.Items.Count != 0);
+                context.Visible = context.Enabled = allDataTransfers && (selection.Items.Count != 0);
             }
         }
 

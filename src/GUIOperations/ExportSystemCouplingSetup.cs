@@ -30,55 +30,55 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             context.Enabled = false;
             // The tree selection is tried first; the entity-type lookup is the fallback for other
             // views.
-            DataContainerReference treeViewSetupContainer = this.GetTreeViewSetupContainer(context.View, context.Workspace);
-            if (treeViewSetupContainer == null)
+            DataContainerReference setupContainer = this.GetTreeViewSetupContainer(context.View, context.Workspace);
+            if (setupContainer == null)
             {
-                treeViewSetupContainer = UIHelpers.GetSelectedContainerByEntityType(context.View, context.QueryContext.Project, "Melmedex.MultiphysicsCoupling.Core.Addin:Setup");
+                setupContainer = UIHelpers.GetSelectedContainerByEntityType(context.View, context.QueryContext.Project, "Melmedex.MultiphysicsCoupling.Core.Addin:Setup");
             }
-            if (treeViewSetupContainer != null)
+            if (setupContainer != null)
             {
                 context.Visible = true;
                 // Without a connections data object the entry stays visible but disabled.
-                DataReference reference = Melmedex.Utilities.ListOperations.TryFirst<DataReference>(ProjectSchematicHelper.GetDataReferencesByType(context.QueryContext, treeViewSetupContainer, "CouplingPartcipantConnectionsDataObject"));
-                if (reference != null)
+                DataReference connectionsReference = Melmedex.Utilities.ListOperations.TryFirst<DataReference>(ProjectSchematicHelper.GetDataReferencesByType(context.QueryContext, setupContainer, "CouplingPartcipantConnectionsDataObject"));
+                if (connectionsReference != null)
                 {
-                    var participantConnectionsDataObject = context.QueryContext.Project.Bind<Core.DataModel.DataObjects.ParticipantConnectionsDataObject>(reference);
+                    var participantConnectionsDataObject = context.QueryContext.Project.Bind<Core.DataModel.DataObjects.ParticipantConnectionsDataObject>(connectionsReference);
                     var coupledClientUpstreamContainerReferences = participantConnectionsDataObject.GetCoupledClientUpstreamContainerReferences();
                     if ((coupledClientUpstreamContainerReferences != null) && (coupledClientUpstreamContainerReferences.Count != 0))
                     {
-                        DataContainerReference sourceSetup = null;
+                        DataContainerReference solutionForSetup = null;
                         // Finds the first solution container that lists this setup among its
                         // sources; its coupled clients are checked below.
                         foreach (DataContainerReference solutionContainer in context.QueryContext.Project.GetContainersByType("Melmedex.MultiphysicsCoupling.Core.Addin:Solution"))
                         {
-                            if (ProjectHierarchyHelper.GetSourcesForContainer(context.QueryContext, solutionContainer).Values.Any(sourceContainers => sourceContainers.Contains(treeViewSetupContainer)))
+                            if (ProjectHierarchyHelper.GetSourcesForContainer(context.QueryContext, solutionContainer).Values.Any(sourceContainers => sourceContainers.Contains(setupContainer)))
                             {
-                                sourceSetup = solutionContainer;
+                                solutionForSetup = solutionContainer;
                                 break;
                             }
                         }
-                        if (sourceSetup != null)
+                        if (solutionForSetup != null)
                         {
-                            System.Collections.ObjectModel.ReadOnlyCollection<Melmedex.Core.DataModel.ProjectSystem.DataContainerReference> coupledClientContainers = GetCoupledClientContainersQuery.InvokeAndWait(context.QueryContext, sourceSetup);
-                            foreach (DataContainerReference reference4 in coupledClientUpstreamContainerReferences)
+                            System.Collections.ObjectModel.ReadOnlyCollection<Melmedex.Core.DataModel.ProjectSystem.DataContainerReference> coupledClientContainers = GetCoupledClientContainersQuery.InvokeAndWait(context.QueryContext, solutionForSetup);
+                            foreach (DataContainerReference upstreamContainer in coupledClientUpstreamContainerReferences)
                             {
                                 // Any upstream container not in state None disables the export.
-                                if (StateSignalingHelper.GetCellState(context.QueryContext, reference4) != State.None)
+                                if (StateSignalingHelper.GetCellState(context.QueryContext, upstreamContainer) != State.None)
                                 {
                                     return;
                                 }
                             }
-                            foreach (DataContainerReference reference5 in coupledClientContainers)
+                            foreach (DataContainerReference clientContainer in coupledClientContainers)
                             {
                                 // Any coupled client container in state None also disables it.
-                                if (StateSignalingHelper.GetCellState(context.QueryContext, reference5) == State.None)
+                                if (StateSignalingHelper.GetCellState(context.QueryContext, clientContainer) == State.None)
                                 {
                                     return;
                                 }
                             }
                             // With upstream external loads present, the setup cell itself must be
                             // in state None.
-                            if ((StateSignalingHelper.GetCellState(context.QueryContext, treeViewSetupContainer) == State.None) || !participantConnectionsDataObject.HasUpstreamExternalLoadContainerReferences())
+                            if ((StateSignalingHelper.GetCellState(context.QueryContext, setupContainer) == State.None) || !participantConnectionsDataObject.HasUpstreamExternalLoadContainerReferences())
                             {
                                 context.Enabled = true;
                             }
@@ -92,38 +92,38 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         {
             // Filled by the folder dialog; only read after it returns Ok.
             string selectedFolderPath;
-            DataContainerReference selectedContainerByEntityType = GetTreeViewSetupContainer(context.View, context.Workspace);
-            if (selectedContainerByEntityType == null)
+            DataContainerReference setupContainer = GetTreeViewSetupContainer(context.View, context.Workspace);
+            if (setupContainer == null)
             {
-                selectedContainerByEntityType = UIHelpers.GetSelectedContainerByEntityType(context.View, context.Project, "Melmedex.MultiphysicsCoupling.Core.Addin:Setup");
+                setupContainer = UIHelpers.GetSelectedContainerByEntityType(context.View, context.Project, "Melmedex.MultiphysicsCoupling.Core.Addin:Setup");
             }
-            if (selectedContainerByEntityType != null)
+            if (setupContainer != null)
             {
                 string defaultPath = null;
                 // The default folder is only a convenience; any failure resolving it leaves null
                 // so the dialog opens without one.
                 try
                 {
-                    DataReference systemForComponentQuery = ProjectSchematic.Queries.GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, ProjectSchematic.Queries.GetMasterComponentForContainerQuery.InvokeAndWait(context.CommandContext, selectedContainerByEntityType));
-                    defaultPath = context.CommandContext.Project.FileManager.GetActiveAddinDirectoryPath((string) DataModelHelper.GetProperty<string>(context.CommandContext, systemForComponentQuery, "UniqueSystemDir"), "SC");
+                    DataReference system = ProjectSchematic.Queries.GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, ProjectSchematic.Queries.GetMasterComponentForContainerQuery.InvokeAndWait(context.CommandContext, setupContainer));
+                    defaultPath = context.CommandContext.Project.FileManager.GetActiveAddinDirectoryPath(DataModelHelper.GetProperty<string>(context.CommandContext, system, "UniqueSystemDir"), "SC");
                 }
                 catch
                 {
                     defaultPath = null;
                 }
-                if (Melmedex.UI.Toolkit.FolderBrowserDialog.ShowFolderBrowserDialog((Window) null, defaultPath, out selectedFolderPath) == DialogResult.Ok)
+                if (Melmedex.UI.Toolkit.FolderBrowserDialog.ShowFolderBrowserDialog(null, defaultPath, out selectedFolderPath) == DialogResult.Ok)
                 {
                     try
                     {
                         ProgressMonitor progressMonitor = new ProgressMonitor();
                         // Status is keyed by this object's string so the finally block clears the
                         // same entry even if the export throws.
-                        context.Workspace.SetStatus(base.ToString(), Message.Format("Exporting SystemCoupling Project...", new object[0]), null);
-                        Core.Commands.ExportSystemCouplingSetup.InvokeAndWait(context.CommandContext, progressMonitor, selectedContainerByEntityType, selectedFolderPath);
+                        context.Workspace.SetStatus(ToString(), Message.Format("Exporting SystemCoupling Project..."), null);
+                        Core.Commands.ExportSystemCouplingSetup.InvokeAndWait(context.CommandContext, progressMonitor, setupContainer, selectedFolderPath);
                     }
                     finally
                     {
-                        context.Workspace.ClearStatus(base.ToString());
+                        context.Workspace.ClearStatus(ToString());
                     }
                 }
             }
@@ -135,13 +135,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         /// </summary>
         public DataContainerReference GetTreeViewSetupContainer(Melmedex.UI.Views.View view, Workspace workspace)
         {
-            Melmedex.UI.Views.DataView view2 = view as Melmedex.UI.Views.DataView;
-            if (view2 == null)
+            Melmedex.UI.Views.DataView dataView = view as Melmedex.UI.Views.DataView;
+            if (dataView == null)
             {
                 return null;
             }
-            SCTagInfo singleUISelection = view2.GetSingleUISelection<SCTagInfo>();
-            if ((singleUISelection == null) || (singleUISelection.NodeType != Models.SCTreeNodeType.Setup))
+            SCTagInfo selectedTag = dataView.GetSingleUISelection<SCTagInfo>();
+            if ((selectedTag == null) || (selectedTag.NodeType != Models.SCTreeNodeType.Setup))
             {
                 return null;
             }

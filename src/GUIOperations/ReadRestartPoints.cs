@@ -54,7 +54,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         {
             // The user must confirm, since reading restart points makes the solution out of date;
             // Cancel does nothing.
-            MessageDialog dialog = new MessageDialog(MessageType.Warning, null, Message.Format("This operation will make your solution out-of-date.", new object[0]), MessageDialogButtons.OkCancel);
+            MessageDialog dialog = new MessageDialog(MessageType.Warning, null, Message.Format("This operation will make your solution out-of-date."), MessageDialogButtons.OkCancel);
             if (dialog.ShowDialog(context.Workspace.FrameWindow.Window) == DialogResult.Ok)
             {
                 Melmedex.Core.DataModel.ProjectSystem.DataContainerReference containerReference = SCTreeModel.GetSCTreeModel(context.Workspace).ContainerReference;

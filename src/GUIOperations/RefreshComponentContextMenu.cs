@@ -25,8 +25,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             context.Visible = context.Enabled = false;
             if ((context.View != null) && (context.View.Name == "Data"))
             {
-                SCTagInfo singleUISelection = context.View.GetSingleUISelection<SCTagInfo>();
-                if ((singleUISelection != null) && (singleUISelection.NodeType == SCTreeNodeType.Solution))
+                SCTagInfo selectedTag = context.View.GetSingleUISelection<SCTagInfo>();
+                if ((selectedTag != null) && (selectedTag.NodeType == SCTreeNodeType.Solution))
                 {
                     context.Visible = true;
                     // The entry can be visible yet disabled when the current tab's source is not a
@@ -55,11 +55,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             }
             // Assumes the container has at least one component; an empty result throws on the
             // indexer.
-            ReadOnlyCollection<DataReference> componentsForContainerQuery = GetComponentsForContainerQuery.InvokeAndWait(context.QueryContext, containerReference, false);
-            DataReference systemForComponentQuery = GetSystemForComponentQuery.InvokeAndWait(context.QueryContext, componentsForContainerQuery[0]);
-            DataReference component = GetComponentQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery, "Solution");
+            ReadOnlyCollection<DataReference> components = GetComponentsForContainerQuery.InvokeAndWait(context.QueryContext, containerReference, false);
+            DataReference system = GetSystemForComponentQuery.InvokeAndWait(context.QueryContext, components[0]);
+            DataReference component = GetComponentQuery.InvokeAndWait(context.QueryContext, system, "Solution");
             // Any one of not updatable, not dirty or system in use disables Refresh.
-            if ((!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || (GetComponentDisplayStateQuery.InvokeAndWait(context.QueryContext, component).State != ProjectSchematic.State.Dirty)) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery))
+            if ((!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || (GetComponentDisplayStateQuery.InvokeAndWait(context.QueryContext, component).State != ProjectSchematic.State.Dirty)) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, system))
             {
                 return false;
             }
@@ -70,8 +70,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         {
             if ((context.View != null) && (context.View.Name == "Data"))
             {
-                SCTagInfo singleUISelection = context.View.GetSingleUISelection<SCTagInfo>();
-                if ((singleUISelection != null) && (singleUISelection.NodeType == SCTreeNodeType.Solution))
+                SCTagInfo selectedTag = context.View.GetSingleUISelection<SCTagInfo>();
+                if ((selectedTag != null) && (selectedTag.NodeType == SCTreeNodeType.Solution))
                 {
                     // Tab and source may be null while no tab is open, so each is checked before
                     // use.
@@ -89,8 +89,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         {
             if ((context.View != null) && (context.View.Name == "Data"))
             {
-                SCTagInfo singleUISelection = context.View.GetSingleUISelection<SCTagInfo>();
-                if ((singleUISelection != null) && (singleUISelection.NodeType == SCTreeNodeType.Solution))
+                SCTagInfo selectedTag = context.View.GetSingleUISelection<SCTagInfo>();
+                if ((selectedTag != null) && (selectedTag.NodeType == SCTreeNodeType.Solution))
                 {
                     if (((context == null) || (context.Workspace == null)) || ((context.Workspace.CurrentTab == null) || (context.Workspace.CurrentTab.Source == null)))
                     {
@@ -121,9 +121,9 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             DataContainerReference containerReference = GetContainerReference(context);
             if (containerReference != null)
             {
-                ReadOnlyCollection<DataReference> componentsForContainerQuery = GetComponentsForContainerQuery.InvokeAndWait(context.CommandContext, containerReference, false);
-                DataReference systemForComponentQuery = GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, componentsForContainerQuery[0]);
-                DataReference component = GetComponentQuery.InvokeAndWait(context.CommandContext, systemForComponentQuery, "Solution");
+                ReadOnlyCollection<DataReference> components = GetComponentsForContainerQuery.InvokeAndWait(context.CommandContext, containerReference, false);
+                DataReference system = GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, components[0]);
+                DataReference component = GetComponentQuery.InvokeAndWait(context.CommandContext, system, "Solution");
                 RefreshComponentCommand.InvokeAndWait(context.CommandContext, component);
             }
         }

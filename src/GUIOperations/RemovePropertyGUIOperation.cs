@@ -32,10 +32,10 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             // GetView may give no view, and then nothing is removed.
             if (view != null)
             {
-                SCTagInfo singleUISelection = view.GetSingleUISelection<SCTagInfo>();
-                if ((singleUISelection != null) && (singleUISelection.DataReference != null))
+                SCTagInfo selectedTag = view.GetSingleUISelection<SCTagInfo>();
+                if ((selectedTag != null) && (selectedTag.DataReference != null))
                 {
-                    RemoveProperty.InvokeAndWait(context.CommandContext, singleUISelection.DataReference, this.parameter);
+                    RemoveProperty.InvokeAndWait(context.CommandContext, selectedTag.DataReference, this.parameter);
                 }
             }
         }

@@ -16,8 +16,8 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         public void GuiItemCallBack(GuiInformationContext context)
         {
             context.Visible = context.Enabled = false;
-            SCTagInfo singleUISelection = context.View.GetSingleUISelection<SCTagInfo>();
-            if ((singleUISelection != null) && (singleUISelection.DataReference != null))
+            SCTagInfo selectedTag = context.View.GetSingleUISelection<SCTagInfo>();
+            if ((selectedTag != null) && (selectedTag.DataReference != null))
             {
                 // Visible only for exactly one selected text cell; other views or multiple cells
                 // keep it off.

@@ -31,17 +31,17 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             context.Visible = context.Enabled = false;
             if ((context.View != null) && (context.View.Name == "Data"))
             {
-                SCTagInfo singleUISelection = context.View.GetSingleUISelection<SCTagInfo>();
-                if ((singleUISelection != null) && (singleUISelection.NodeType == SCTreeNodeType.Solution))
+                SCTagInfo selectedTag = context.View.GetSingleUISelection<SCTagInfo>();
+                if ((selectedTag != null) && (selectedTag.NodeType == SCTreeNodeType.Solution))
                 {
                     context.Visible = true;
-                    SCTreeModel sCTreeModel = SCTreeModel.GetSCTreeModel(context.Workspace);
+                    SCTreeModel treeModel = SCTreeModel.GetSCTreeModel(context.Workspace);
                     // Assumes the tree model's container has at least one component; an empty
                     // collection throws on the indexer.
-                    ReadOnlyCollection<DataReference> componentsForContainerQuery = GetComponentsForContainerQuery.InvokeAndWait(context.QueryContext, sCTreeModel.ContainerReference, false);
-                    DataReference systemForComponentQuery = GetSystemForComponentQuery.InvokeAndWait(context.QueryContext, componentsForContainerQuery[0]);
-                    DataReference component = GetComponentQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery, "Solution");
-                    if (!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, systemForComponentQuery))
+                    ReadOnlyCollection<DataReference> components = GetComponentsForContainerQuery.InvokeAndWait(context.QueryContext, treeModel.ContainerReference, false);
+                    DataReference system = GetSystemForComponentQuery.InvokeAndWait(context.QueryContext, components[0]);
+                    DataReference component = GetComponentQuery.InvokeAndWait(context.QueryContext, system, "Solution");
+                    if (!CanUpdateComponentQuery.InvokeAndWait(context.QueryContext, component, false) || IsSystemInUseQuery.InvokeAndWait(context.QueryContext, system))
                     {
                         context.Enabled = false;
                     }
@@ -56,13 +56,13 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         public void Invoke(GuiOperationContext context)
         {
             // Reset deletes local and generated data, so the user must confirm first.
-            MessageDialog dialog = new MessageDialog(MessageType.Warning, null, Message.Format("This operation will delete the component's local and generated data.", new object[0]), MessageDialogButtons.OkCancel);
+            MessageDialog dialog = new MessageDialog(MessageType.Warning, null, Message.Format("This operation will delete the component's local and generated data."), MessageDialogButtons.OkCancel);
             if (dialog.ShowDialog(context.Workspace.FrameWindow.Window) == DialogResult.Ok)
             {
-                SCTreeModel sCTreeModel = SCTreeModel.GetSCTreeModel(context.Workspace);
-                ReadOnlyCollection<DataReference> componentsForContainerQuery = GetComponentsForContainerQuery.InvokeAndWait(context.CommandContext, sCTreeModel.ContainerReference, false);
-                DataReference systemForComponentQuery = GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, componentsForContainerQuery[0]);
-                DataReference component = GetComponentQuery.InvokeAndWait(context.CommandContext, systemForComponentQuery, "Solution");
+                SCTreeModel treeModel = SCTreeModel.GetSCTreeModel(context.Workspace);
+                ReadOnlyCollection<DataReference> components = GetComponentsForContainerQuery.InvokeAndWait(context.CommandContext, treeModel.ContainerReference, false);
+                DataReference system = GetSystemForComponentQuery.InvokeAndWait(context.CommandContext, components[0]);
+                DataReference component = GetComponentQuery.InvokeAndWait(context.CommandContext, system, "Solution");
                 ResetComponentCommand.InvokeAndWait(context.CommandContext, component);
             }
             else

@@ -48,11 +48,11 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
             {
                 // GetSingleUISelection gives null when nothing or more than one item is selected,
                 // which keeps the operation hidden.
-                var first = dataView.GetSingleUISelection<SCTagInfo>();
-                if (first != null)
+                var selectedTag = dataView.GetSingleUISelection<SCTagInfo>();
+                if (selectedTag != null)
                 {
                     // Only show when we have a single SCTree node selected
-                    if (first.NodeType == SCTreeNodeType.Setup)
+                    if (selectedTag.NodeType == SCTreeNodeType.Setup)
                     {
                         context.Visible = context.Enabled = true;
                     }
