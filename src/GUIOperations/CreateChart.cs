@@ -23,7 +23,7 @@ namespace Melmedex.MultiphysicsCoupling.GUI.GUIOperations
         /// <summary>
         /// Invokes this operation.
         /// </summary>
-        public void Invoke(global::Melmedex.UI.GuiOperationContext context)
+        public void Invoke(UI.GuiOperationContext context)
         {
             // The chart is created in the other coupling container named by "Solution", not in the
             // container of the tree model.
